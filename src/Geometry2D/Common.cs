@@ -1,0 +1,9 @@
+namespace QuariNex.Components.Model.Geometry2D
+{
+    public class Common
+    {
+        public Common()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using QuariNex.Components.CPI;
+
+
+namespace QuariNex.Components.Model.MPM
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class Common
+    {
+    }
+}

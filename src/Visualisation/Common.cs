@@ -1,0 +1,9 @@
+namespace QuariNex.Components.Model.Visualisation
+{
+    /// <summary>
+    /// An empty placeholder class with no members.
+    /// </summary>
+    internal class Common
+    {
+    }
+}
