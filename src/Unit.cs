@@ -7,8 +7,6 @@ using QuariNex.Components.CPI.Core;
 using QuariNex.Components.Localization;
 using QuariNex.Components.Model.CPI;
 using QuariNex.Components.Util;
-using QuariNex.Components.Util.Database;
-using QuariNex.Components.Util.Database.Common;
 #endregion
 
 namespace QuariNex.Components.Model

@@ -20,7 +20,7 @@ namespace QuariNex.Components.Model.BuildingStructure
 
         private BsType _type;
         private string _containerID;
-        private Container _container;
+        private Geometry3D.Container _container;
         private IBsItem _parent;
         private List<IBsItem> _bsChildren = new List<IBsItem>();
         private List<CpiObject> _objectChildren;
@@ -82,7 +82,7 @@ namespace QuariNex.Components.Model.BuildingStructure
             {
                 // A value that is not a Container is stored as null and therefore also clears
                 // ContainerID.
-                _container = value as Container;
+                _container = value as Geometry3D.Container;
                 if(_container == null)
                 {
                     _containerID = null;
@@ -190,7 +190,7 @@ namespace QuariNex.Components.Model.BuildingStructure
                         newObjectList.Add(genericObject);
                         continue;
                     }
-                    var container = element as Container;
+                    var container = element as Geometry3D.Container;
                     // Non-composite containers are left out.
                     if (container != null && container.IsComposite)
                     {

@@ -17,5 +17,22 @@ namespace QuariNex.Components.Model.CPI
             // The same ordering as the overload above, with plain path strings as the values.
             return contextList.OrderByDescending(kvp => kvp.Key.CreatedTime).Select(kvp => kvp.Value);
         }
+
+        /// <summary>
+        /// Writes the message to the console and returns the start time for FinishTiming.
+        /// </summary>
+        public static System.DateTime StartTiming(string message)
+        {
+            System.Console.WriteLine(message);
+            return System.DateTime.Now;
+        }
+
+        /// <summary>
+        /// Writes the message with the time passed since start to the console.
+        /// </summary>
+        public static void FinishTiming(string message, System.DateTime start)
+        {
+            System.Console.WriteLine("{0} ({1:0.000} s)", message, (System.DateTime.Now - start).TotalSeconds);
+        }
     }
 }

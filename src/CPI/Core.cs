@@ -20,7 +20,7 @@ namespace QuariNex.Components.Model.CPI
 
         public static string BaseUnitString
         {
-            get { return Unit.ToString(BaseUnit); }
+            get { return Util.Unit.ToString(BaseUnit); }
         }
     }
 }

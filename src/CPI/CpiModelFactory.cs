@@ -45,7 +45,7 @@ namespace QuariNex.Components.Model.CPI
 
         public IContainer CreateContainerInstance(string id, string name)
         {
-            return new Container(id, name);
+            return new Geometry3D.Container(id, name);
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace QuariNex.Components.Model.CPI
 
         public IVertex CreateVertexInstance()
         {
-            return new Vertex();
+            return new Geometry3D.Vertex();
         }
 
         public ILine CreateLineInstance()
@@ -87,7 +87,7 @@ namespace QuariNex.Components.Model.CPI
 
         public ITriangle CreateTriangleInstance()
         {
-            return new Triangle();
+            return new Geometry3D.Triangle();
         }
 
         /// <summary>

@@ -229,13 +229,13 @@ namespace QuariNex.Components.Model.CPI
                     switch (this.ContentType)
                     {
                         case "cpiObject":
-                            if (Common.IsContainerOrChild(element))
+                            if (Geometry3D.Common.IsContainerOrChild(element))
                                 AddElement(element);
                             break;
 
                         case "geometryObject":
                         case "object3D":
-                            if (Common.IsCompositeOrObject3D(element))
+                            if (Geometry3D.Common.IsCompositeOrObject3D(element))
                                 AddElement(element);
                             break;
                     }

@@ -8,7 +8,6 @@ using System.Xml;
 using QuariNex.Components.Model.Ui;
 using QuariNex.Components.Model.Geometry3D;
 using QuariNex.Components.Util;
-using QuariNex.Components.CPI.IO;
 using QuariNex.Components.CPI.Xml;
 using QuariNex.Components.Model.BuildingStructure;
 using QuariNex.Components.CPI.Common;
@@ -641,8 +640,8 @@ namespace QuariNex.Components.Model.CPI
             if (DoInterruptReading()) { return readCpixmlFiles; }
             if (cpath != null)
             {
-              // Subfolder paths are joined with a backslash. A null entry in cpaths is skipped.
-              folderPaths.Add(modelPath + @"\" + cpath);
+              // Subfolder paths are joined to the model path. A null entry in cpaths is skipped.
+              folderPaths.Add(Path.Combine(modelPath, cpath));
             }
           }
         }
@@ -1544,19 +1543,19 @@ namespace QuariNex.Components.Model.CPI
           if (fullname.Length == 0)
           {
             // A part with no file name gets "newFile-0.cpixml", "newFile-1.cpixml" and so on,
-            // numbered in enumeration order. The name carries no folder, so the directory is taken
-            // from the relative name.
+            // numbered in enumeration order. The name carries no folder, so it is written straight
+            // into cpath.
             fullname = string.Format("newFile-{0}", noname++) + ".cpixml";
           }
 
-          string folder = Path.GetDirectoryName(fullname);
+          string folder = Path.Combine(cpath, Path.GetDirectoryName(fullname));
           if (!Directory.Exists(folder))
           {
             Directory.CreateDirectory(folder);
           }
 
           FileInfo fi = new FileInfo(fullname);
-          string realFileName = folder + @"\" + fi.Name;
+          string realFileName = Path.Combine(folder, fi.Name);
           // Add throws on a duplicate key, so two model parts that resolve to the same folder and
           // file name abort the loop before any file is written. Files already renamed to "$$$" by
           // then stay renamed.
@@ -1703,7 +1702,7 @@ namespace QuariNex.Components.Model.CPI
             string[]substrings = file.Split('\\', '/');
             // The target name is the last segment after either kind of slash. An existing target
             // is deleted before the move, because File.Move does not overwrite.
-            string targetFileName = targetPath + @"\" + substrings[substrings.Length-1];
+            string targetFileName = Path.Combine(targetPath, substrings[substrings.Length-1]);
             
             if(File.Exists(targetFileName))
             {

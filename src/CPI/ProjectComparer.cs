@@ -284,16 +284,16 @@ namespace QuariNex.Components.Model.CPI
             // Holds the second object's vertices so each lookup can be matched within the
             // tolerance, not by exact equality.
             Octree octree = new Octree(eps,6);
-            Vertex vertex;
+            Geometry3D.Vertex vertex;
             foreach (IVertex cpiVertex in secondObject3d.Vertices)
             {
-                vertex = cpiVertex as Vertex;
+                vertex = cpiVertex as Geometry3D.Vertex;
                 if(vertex != null)
                     octree.Insert(vertex);
             }
             foreach (IVertex cpiVertex in firstObject3d.Vertices)
             {
-                vertex = cpiVertex as Vertex;
+                vertex = cpiVertex as Geometry3D.Vertex;
                 if(vertex != null)
                     if(octree.Find(vertex) == null)
                     {

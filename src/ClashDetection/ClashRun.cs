@@ -26,7 +26,7 @@ namespace QuariNex.Components.Model.ClashDetection
              // Default tolerance is negative, in meters; only the (id, name) constructor sets it,
              // the other constructors keep the EpsValue defaults.
              _epsValue.Value = -0.0001; 
-             _epsValue.Unit = Unit.ToString(EUnit.Meter);
+             _epsValue.Unit = Util.Unit.ToString(EUnit.Meter);
         }
 
         public ClashRun()

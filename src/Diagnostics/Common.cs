@@ -10,6 +10,7 @@ using System.Diagnostics;
 using QuariNex.Components.CPI.Common;
 using Point = QuariNex.Components.Util.Geometry3D.Point;
 using Xml = QuariNex.Components.CPI.Xml;
+using Container = QuariNex.Components.Model.Geometry3D.Container;
 
 namespace QuariNex.Components.Model.Diagnostics
 {

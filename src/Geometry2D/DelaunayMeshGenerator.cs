@@ -81,7 +81,7 @@ namespace QuariNex.Components.Model.Geometry2D
           Vertex v_test = _activeVertices[j];
           if (v_test != edge.vertexA && v_test != edge.vertexB &&                             // v_test is not vertex of edge
             _tmpBBox.IsInside(v_test.X, v_test.Y) &&                                          // point is inside boundingbox
-            Common.Area(edge.vertexA, edge.vertexB, v_test) > 1e-08 &&                        // edge and point are not on line
+            Util.Geometry2D.Common.Area(edge.vertexA, edge.vertexB, v_test) > 1e-08 &&                        // edge and point are not on line
             !TestIntersection(v_test, edge.vertexA) && !TestIntersection(edge.vertexB, v_test) &&   // new edges don't intersect other edges
             IsVoronoiTriangle(edge, v_test))                                                  // test if triangle is valid voroni-triangle
             vertMin = v_test;
@@ -130,7 +130,7 @@ namespace QuariNex.Components.Model.Geometry2D
           lineB.PointA.Y = edge_test.vertexA.Y;
           lineB.PointB.X = edge_test.vertexB.X;
           lineB.PointB.Y = edge_test.vertexB.Y;
-          if (Common.Intersection(lineA, lineB))
+          if (Util.Geometry2D.Common.Intersection(lineA, lineB))
             return true;
         }
       }

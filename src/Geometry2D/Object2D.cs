@@ -15,6 +15,8 @@ namespace QuariNex.Components.Model.Geometry2D
 
         public IContainer Parent { get; set; }
 
+        public string RefID { get; set; }
+
         #endregion
 
         #region IPersistence Members

@@ -4,7 +4,6 @@ using QuariNex.Components.CPI.Common;
 using QuariNex.Components.Model.CPI;
 using QuariNex.Components.Util;
 using QuariNex.Components.Util.Geometry3D;
-using QuariNex.Components.Util.Logging;
 
 namespace QuariNex.Components.Model.Geometry3D
 {
@@ -61,7 +60,7 @@ namespace QuariNex.Components.Model.Geometry3D
         {
             if (!String.IsNullOrEmpty(initObj.Unit))
             {
-                EUnit u = (Visual.Components.Util.EUnit)Enum.Parse(typeof(Visual.Components.Util.EUnit), initObj.Unit);
+                EUnit u = (QuariNex.Components.Util.EUnit)Enum.Parse(typeof(QuariNex.Components.Util.EUnit), initObj.Unit);
                 _unit = u;
             }
         }
@@ -308,7 +307,7 @@ namespace QuariNex.Components.Model.Geometry3D
         {
             // The octree tolerances always come from the base unit, not from this container's own
             // unit.
-            EUnit un = Core.BaseUnit;
+            EUnit un = CPI.Core.BaseUnit;
             Octree vertices = new Octree(Octree.DefaultEps(un), Octree.DefaultPrec(un));
 
             GetContainedVertices(ref vertices);

@@ -108,7 +108,7 @@ namespace QuariNex.Components.Model.Geometry3D
           if (container.IsComposite)
           {
             ids.Add(container.ID);
-            List<ICpiObject> children = container.GetChildren();
+            List<ICpiObject> children = container.GetChildren(typeof(ICpiObject));
             foreach (ICpiObject child in children)
             {
               Object3D childObject = child as Object3D;
@@ -310,7 +310,7 @@ namespace QuariNex.Components.Model.Geometry3D
     {
       // Values already in the base unit are returned unchanged without looking up a scale.
       if (unit == QuariNex.Components.Model.CPI.Core.BaseUnit) return d;
-      double scaleFactor = Unit.Scale(unit);
+      double scaleFactor = Util.Unit.Scale(unit);
       return scaleFactor * d;
     }
 
@@ -325,7 +325,7 @@ namespace QuariNex.Components.Model.Geometry3D
       // Scales the vertex in place; a null vertex is ignored here, unlike the Vector3 and Point
       // overloads.
       if ( unit == QuariNex.Components.Model.CPI.Core.BaseUnit || v == null) return;
-      double scaleFactor = Unit.Scale(unit);
+      double scaleFactor = Util.Unit.Scale(unit);
       v.X *= scaleFactor;
       v.Y *= scaleFactor;
       v.Z *= scaleFactor;
@@ -334,7 +334,7 @@ namespace QuariNex.Components.Model.Geometry3D
     public static void ConvertToBaseUnit(Vector3 v, EUnit unit)
     {
       if (unit == QuariNex.Components.Model.CPI.Core.BaseUnit) return;
-      double scaleFactor = Unit.Scale(unit);      
+      double scaleFactor = Util.Unit.Scale(unit);      
       v[0] *= scaleFactor;
       v[1] *= scaleFactor;
       v[2] *= scaleFactor;
@@ -343,7 +343,7 @@ namespace QuariNex.Components.Model.Geometry3D
     public static void ConvertToBaseUnit(QuariNex.Components.Util.Geometry3D.Point v, EUnit unit)
     {
       if (unit == QuariNex.Components.Model.CPI.Core.BaseUnit) return;
-      double scaleFactor = Unit.Scale(unit);
+      double scaleFactor = Util.Unit.Scale(unit);
       v[0] *= scaleFactor;
       v[1] *= scaleFactor;
       v[2] *= scaleFactor;

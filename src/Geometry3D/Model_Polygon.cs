@@ -375,7 +375,7 @@ namespace QuariNex.Components.Model.Geometry3D
 		/// </summary>
 		private static void CalculateSizeNormalisationValues(Polygon poly, out double scale, out Vector3 vectorShift)
 		{
-			BoundingBox bb = new BoundingBox();
+			Util.Geometry3D.BoundingBox bb = new Util.Geometry3D.BoundingBox();
 			foreach (QuariNex.Components.Util.Geometry3D.Point p in poly.Points)
 			{
 				bb.Add(p);
@@ -400,7 +400,7 @@ namespace QuariNex.Components.Model.Geometry3D
 			}
 			Polygon nextPolygon = null;
 			double minDist = double.MaxValue;
-			BoundingBox bb = new BoundingBox();
+			Util.Geometry3D.BoundingBox bb = new Util.Geometry3D.BoundingBox();
 			foreach (Polygon poly in listPolygons)
 			{
 				bb.Init();
@@ -807,9 +807,9 @@ namespace QuariNex.Components.Model.Geometry3D
 					if (!dic3DTo2D.ContainsKey(p3d))
 					{
 						//shift to point (0,0,0)
-						QuariNex.Components.Util.Geometry3D.Point shiftedPoint = Common.ShiftPoint(p3d, vectorShift);
+						QuariNex.Components.Util.Geometry3D.Point shiftedPoint = Util.Geometry3D.Common.ShiftPoint(p3d, vectorShift);
 						//transform from 3D scene into 2D plane
-						QuariNex.Components.Util.Geometry3D.Point transormedPoint = Common.TransformPoint(shiftedPoint, rotationMatrix);
+						QuariNex.Components.Util.Geometry3D.Point transormedPoint = Util.Geometry3D.Common.TransformPoint(shiftedPoint, rotationMatrix);
 						QuariNex.Components.Model.Geometry2D.Vertex newVertexOn2DPlane = new QuariNex.Components.Model.Geometry2D.Vertex(transormedPoint.X, transormedPoint.Y);
 						// The 2D vertex is a new object per point, so the map lookup later depends
 						// on the generator returning these same instances.

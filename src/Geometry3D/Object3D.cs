@@ -5,7 +5,6 @@ using QuariNex.Components.CPI;
 using QuariNex.Components.CPI.Core;
 using QuariNex.Components.Localization.Properties;
 using QuariNex.Components.Model.CPI;
-using QuariNex.Components.Model.Geometry3D.Core;
 using QuariNex.Components.Util;
 using QuariNex.Components.Util.Geometry3D;
 using QuariNex.Components.Util.VMP;
@@ -518,7 +517,7 @@ namespace QuariNex.Components.Model.Geometry3D
             {
                 if (parent.IsComposite)
                 {
-                    return parent.GetCompositeParent();
+                    return parent.GetCompositeParent() as Container;
                 }
                 return null;
             }

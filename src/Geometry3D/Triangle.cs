@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using QuariNex.Components.Util.Geometry3D;
 using QuariNex.Components.CPI;
 using System;
-using QuariNex.Components.Model.Common;
 using QuariNex.Components.CPI.Common;
 using QuariNex.Components.Model.ModelBase;
-using EventArgs = QuariNex.Components.Model.ModelBase.EventArgs;
 
 namespace QuariNex.Components.Model.Geometry3D
 {

@@ -5,7 +5,6 @@ using QuariNex.Components.CPI;
 using QuariNex.Components.CPI.Common;
 using QuariNex.Components.CPI.Core;
 using QuariNex.Components.Util;
-using QuariNex.Components.Util.Logging;
 using QuariNex.Components.Model.CPI;
 
 namespace QuariNex.Components.Model.Logging

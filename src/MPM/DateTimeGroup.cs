@@ -4,7 +4,6 @@ using System;
 
 using QuariNex.Components.CPI;
 using QuariNex.Components.CPI.Common;
-using QuariNex.Components.CPI.Attributes;
 using QuariNex.Components.CPI.Core;
 
 #endregion

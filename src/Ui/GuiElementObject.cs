@@ -98,11 +98,11 @@ namespace QuariNex.Components.Model.Ui
 		{
 			get
 			{
-				if (Common.IsCompositeChild(Element))
+				if (Geometry3D.Common.IsCompositeChild(Element))
 				{
 					return Resources.Components_TXT_IsCompositeChild;
 				}
-				else if (Common.IsComposite(Element))
+				else if (Geometry3D.Common.IsComposite(Element))
 				{
 					return Resources.Components_TXT_IsComposite;
 				}

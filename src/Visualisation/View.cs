@@ -6,7 +6,6 @@ using QuariNex.Components.CPI.Common;
 using QuariNex.Components.Localization;
 using QuariNex.Components.Model.CPI;
 using QuariNex.Components.Util;
-using QuariNex.Components.Util.Utility;
 #endregion
 
 namespace QuariNex.Components.Model.Visualisation

@@ -35,7 +35,7 @@ namespace QuariNex.Components.Model.Visualisation
         public bool IsValid(ValidationContext context)
         {
             bool b = true;
-            b = Model.CPI.CpiValidator.ValidateProperty(this, "State", this.State, false, context);
+            b = Model.CPI.CpiValidator.ValidateProperty(this, "State", this.VisState, false, context);
             b &= Model.CPI.CpiValidator.ValidateProperty(this, "MatID", MatID, 128, true, context);
             return b;
         }

@@ -8,6 +8,7 @@ using QuariNex.Components.Model.Geometry3D;
 using QuariNex.Components.Util;
 using QuariNex.Components.Util.Geometry3D;
 using QuariNex.Components.Util.VMP;
+using Triangle = QuariNex.Components.Model.Geometry3D.Triangle;
 
 namespace QuariNex.Components.Model.WorkingSpaces
 {
@@ -303,7 +304,7 @@ namespace QuariNex.Components.Model.WorkingSpaces
             if (obj3D == null)
             {
                 // composite geometry?
-                Container container = _wsParent as Container;
+                Geometry3D.Container container = _wsParent as Geometry3D.Container;
                 // Only Object3D parents and composite containers carry geometry; any other parent
                 // leaves the working space as it is.
                 if (container == null || !container.IsComposite)

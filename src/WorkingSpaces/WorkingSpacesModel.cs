@@ -30,7 +30,7 @@ namespace QuariNex.Components.Model.WorkingSpaces
             = new QuariNex.Components.Model.CPI.CoreModel<string, WorkingSpace>();
 
         private CpiObjects _wsModelPart;
-        private Container _wsContainer;
+        private Geometry3D.Container _wsContainer;
 
         private const string MaterialName = "workingspace-mat";
         private Material _wsMaterial;
@@ -84,7 +84,7 @@ namespace QuariNex.Components.Model.WorkingSpaces
             {
                 if (_wsMaterial == null)
                 {
-                    _wsMaterial = new Material(Common.CreateID(), MaterialName);
+                    _wsMaterial = new Material(Util.Common.CreateID(), MaterialName);
                     // Green with 50% transparency; made once and shared by all working space
                     // objects.
                     var color = new Color(65, 255, 65, 1f);
@@ -98,7 +98,7 @@ namespace QuariNex.Components.Model.WorkingSpaces
         }
 
         // Container to contain ws objects
-        public Container WsContainer { get { return _wsContainer; } }
+        public Geometry3D.Container WsContainer { get { return _wsContainer; } }
 
         // core model to manage core workingspace objects
         public QuariNex.Components.Model.CPI.CoreModel<string, WorkingSpace> CoreModelWorkingSpace { get { return _coreModelWorkingSpace; } }
@@ -609,7 +609,7 @@ namespace QuariNex.Components.Model.WorkingSpaces
                 // to the UI themselves.
                 worker.DoWork += (s, args) =>
                     {
-                        Common.Helper.SetCurrentThreadCultureInfo();
+                        Util.Common.Helper.SetCurrentThreadCultureInfo();
 
                         // Notify process started
                         try
@@ -1067,7 +1067,7 @@ namespace QuariNex.Components.Model.WorkingSpaces
             {
                 // A non-Object3D input is treated as a Container; only composite containers go on
                 // to get a working space.
-                var container = geometryObject as Container;
+                var container = geometryObject as Geometry3D.Container;
                 if (!container.IsComposite)
                 {
                     return;
@@ -1080,7 +1080,7 @@ namespace QuariNex.Components.Model.WorkingSpaces
             
             var wsName = CreateNewWsName(geometryObject.Name);
             // The ID is the localized working spaces text, "::" and a new unique ID.
-            var wsObject = new Object3D(String.Concat(Resources.Components_TXT_WorkingSpaces, "::", Common.CreateID()), wsName, EUnit.m);
+            var wsObject = new Object3D(String.Concat(Resources.Components_TXT_WorkingSpaces, "::", Util.Common.CreateID()), wsName, EUnit.m);
             wsObject.Material = WsMaterial;
             
             ws.WorkingSpaceObject = wsObject;
@@ -1199,12 +1199,12 @@ namespace QuariNex.Components.Model.WorkingSpaces
             if (objectSection.CountContainers() == 0)
             {
                 // add rootcontainer with container
-                var rootContainer = new RootContainer(Common.CreateID(), Resources.Components_TXT_WorkingSpaces);
-                _wsContainer = new Container(Common.CreateID(), Resources.Components_TXT_WorkingSpaces);
-                _wsContainer.Unit = Unit.ToString(EUnit.m);
+                var rootContainer = new RootContainer(Util.Common.CreateID(), Resources.Components_TXT_WorkingSpaces);
+                _wsContainer = new Geometry3D.Container(Util.Common.CreateID(), Resources.Components_TXT_WorkingSpaces);
+                _wsContainer.Unit = Util.Unit.ToString(EUnit.m);
                 rootContainer.AddContainer(_wsContainer);
                 objectSection.AddRootContainer(rootContainer);
-                objectSection.Unit = Unit.ToString(EUnit.m);
+                objectSection.Unit = Util.Unit.ToString(EUnit.m);
 
                 //add material for ws container
                 objectSection.MaterialSection.AddMaterial(WsMaterial);
@@ -1217,7 +1217,7 @@ namespace QuariNex.Components.Model.WorkingSpaces
             RootContainer rc = objectSection.RootContainers.First() as RootContainer;
             if (rc.ContainersCount > 0)
             {
-                _wsContainer = rc.Containers.First() as Container;
+                _wsContainer = rc.Containers.First() as Geometry3D.Container;
             }
 
             foreach (Material mat in objectSection.MaterialSection.MaterialSet.Values)

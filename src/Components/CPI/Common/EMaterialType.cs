@@ -1,4 +1,4 @@
-namespace QuariNex.Components.Model.Geometry3D
+namespace QuariNex.Components.CPI.Common
 {
   /// <summary>
   /// Defines enumeration EMaterialType (with the following constant literals):

@@ -1,0 +1,11 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// CalculationState values.
+    /// </summary>
+    public enum CalculationState
+    {
+        NotCalculated,
+        Running
+    }
+}

@@ -1,0 +1,9 @@
+namespace QuariNex.Components.CPI.Core
+{
+    /// <summary>
+    /// Base of every persistent model object of a .cpixml model.
+    /// </summary>
+    public abstract class CpiPersistence
+    {
+    }
+}

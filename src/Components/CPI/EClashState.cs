@@ -1,0 +1,10 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// EClashState values.
+    /// </summary>
+    public enum EClashState
+    {
+        None
+    }
+}

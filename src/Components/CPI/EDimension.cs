@@ -1,0 +1,11 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// EDimension values.
+    /// </summary>
+    public enum EDimension
+    {
+        DURATION,
+        TIME
+    }
+}

@@ -1,0 +1,15 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// EFaceShape values.
+    /// </summary>
+    public enum EFaceShape
+    {
+        Undef,
+        Plane,
+        Plain = Plane,
+        Curved,
+        Tessellation,
+        Triangles
+    }
+}

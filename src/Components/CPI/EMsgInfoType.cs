@@ -1,0 +1,9 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// EMsgInfoType values.
+    /// </summary>
+    public enum EMsgInfoType
+    {
+    }
+}

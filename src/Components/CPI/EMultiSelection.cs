@@ -1,0 +1,10 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// EMultiSelection values.
+    /// </summary>
+    public enum EMultiSelection
+    {
+        Single
+    }
+}

@@ -1,0 +1,10 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// EPerformance values.
+    /// </summary>
+    public enum EPerformance
+    {
+        Changable
+    }
+}

@@ -1,0 +1,10 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// ERenderMode values.
+    /// </summary>
+    public enum ERenderMode
+    {
+        Realistic
+    }
+}

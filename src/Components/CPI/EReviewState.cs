@@ -1,0 +1,9 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// EReviewState values.
+    /// </summary>
+    public enum EReviewState
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// ETransparency values.
+    /// </summary>
+    public enum ETransparency
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// EVisualisationType values.
+    /// </summary>
+    public enum EVisualisationType
+    {
+        NONE
+    }
+}

@@ -1,0 +1,11 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// EWorkingSpaceType values.
+    /// </summary>
+    public enum EWorkingSpaceType
+    {
+        BBox,
+        OutLine
+    }
+}

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// Contract of a CpiWbsSection.
+    /// </summary>
+    public interface ICpiWbsSection : ICpiSection
+    {
+        /// <summary>Adds a WBS.</summary>
+        void AddWbs(IWbs wbs);
+        /// <summary>WBS records.</summary>
+        IEnumerable<IWbs> WbsList { get; }
+        /// <summary>Adds a top-level QTO item.</summary>
+        void AddQtoItem(IItem item);
+        /// <summary>Top-level QTO items.</summary>
+        IEnumerable<IItem> QtoItems { get; }
+        /// <summary>Adds a QTO instance.</summary>
+        void AddQtoInstance(IQtoInstance instance);
+        /// <summary>QTO instances.</summary>
+        IEnumerable<IQtoInstance> QtoInstances { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// Contract of a GeometryObject.
+    /// </summary>
+    public interface IGeometryObject : ICpiObject
+    {
+    }
+}

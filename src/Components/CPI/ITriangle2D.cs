@@ -1,0 +1,9 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// Contract of a Triangle2D.
+    /// </summary>
+    public interface ITriangle2D
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// Contract of a WorkingSpace.
+    /// </summary>
+    public interface IWorkingSpace
+    {
+        /// <summary>WorkingSpaceObjectID.</summary>
+        string WorkingSpaceObjectID { get; }
+    }
+}

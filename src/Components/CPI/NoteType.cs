@@ -1,0 +1,9 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// NoteType values.
+    /// </summary>
+    public enum NoteType
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace QuariNex.Components.CPI
+{
+    /// <summary>
+    /// VisState values.
+    /// </summary>
+    public enum VisState
+    {
+    }
+}
