@@ -257,6 +257,10 @@ namespace QuariNex.Components.CPI.Xml
             {
                 CPIObjects = model;
             }
+            if (ModelMerger != null)
+            {
+                ModelMerger.RegisterModelPart(CPIObjects);
+            }
             if (LogToConsole)
             {
                 Console.WriteLine("Reading {0} took {1} ms", file, (int)(DateTime.Now - start).TotalMilliseconds);
