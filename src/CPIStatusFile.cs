@@ -85,7 +85,7 @@ namespace QuariNex.Components.Model
 		{
 			ErrorNo ret = ErrorNo.noAccess;
 
-			string cpiStatusLockFileName = _cpiStatusFileFolder + "\\" + CPIStatusInfoLockFileName;
+			string cpiStatusLockFileName = Path.Combine(_cpiStatusFileFolder, CPIStatusInfoLockFileName);
 
 			try
 			{
@@ -132,7 +132,7 @@ namespace QuariNex.Components.Model
 				_cpiStatusFileDateTime = DateTime.Now.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss");
 				_cpiStatusPCName = Environment.MachineName;
 
-				string cpiStatusInfoFileName = _cpiStatusFileFolder + "\\" + CPIStatusInfoFileName;
+				string cpiStatusInfoFileName = Path.Combine(_cpiStatusFileFolder, CPIStatusInfoFileName);
 				FileStream fs;
 				StreamWriter swf;
 
@@ -172,7 +172,7 @@ namespace QuariNex.Components.Model
 			ErrorNo ret = ErrorNo.noAccess;
 			try
 			{
-				string cpiStatusInfoFileName = _cpiStatusFileFolder + "\\" + CPIStatusInfoFileName;
+				string cpiStatusInfoFileName = Path.Combine(_cpiStatusFileFolder, CPIStatusInfoFileName);
 
 				FileStream fs = new FileStream(cpiStatusInfoFileName, FileMode.Open, FileAccess.Read);
 				StreamReader sr = new StreamReader(fs, System.Text.Encoding.Unicode);

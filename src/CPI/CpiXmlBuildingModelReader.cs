@@ -45,7 +45,7 @@ namespace QuariNex.Components.Model.CPI
 
         private CpiObjects GetBuildingStructure(string cpiPath)
         {
-            string path=cpiPath+"\\buildingstructure.cpixml";
+            string path=Path.Combine(cpiPath, "buildingstructure.cpixml");
             // Normalize the path and stop it from pointing up the folder structure using '..'.
             path=Path.GetFullPath(path).ToLower();
 

@@ -102,6 +102,7 @@ namespace QuariNex.Components.Model.CPI
     private GuiModel<string, Set, GuiElementSet> _guiModelSet;
     protected GuiModelBsTree _guiModelBsTree;
     private CpiIndexedSerializer _indexedSerializer;
+    private const string IndexedDataFile = "$mergedCpiData.cpixml"; // the index holds the merged model, whatever part a caller names
     private MergedModel _mergedModel;
 
     private CoreModel<string, CpiObjects> _coreModelModelPart = new CoreModel<string, CpiObjects>();
@@ -546,7 +547,7 @@ namespace QuariNex.Components.Model.CPI
       if (_indexedSerializer != null)
       {
         _indexedSerializer.LogToConsole = LogToConsole;
-        rc = _indexedSerializer.ReadCpiProperty(refId, name, cpixmlFile, cpiXmlReader);
+        rc = _indexedSerializer.ReadCpiProperty(refId, name, IndexedDataFile, cpiXmlReader);
       }
       else
       {
@@ -557,6 +558,7 @@ namespace QuariNex.Components.Model.CPI
         // only the object and property sections for refId.
         cpiXmlReader.GeometryOption = CpiXmlReaderBase.EGeometryOption.DoNotLoad;
         CpiObjects cpiObjects = cpiXmlReader.ReadCpiFile(cpixmlFile);
+        cpiXmlReader.Filter.Clear(); // later reads with this reader read whole files again
         return cpiObjects.ObjectSection.PropertySection.FindProperty(refId, name);
       }
       return rc;
@@ -567,7 +569,7 @@ namespace QuariNex.Components.Model.CPI
       if (_indexedSerializer != null)
       {
         _indexedSerializer.LogToConsole = LogToConsole;
-        return _indexedSerializer.ReadCpiProperties(refId, cpixmlFile, cpiXmlReader);
+        return _indexedSerializer.ReadCpiProperties(refId, IndexedDataFile, cpiXmlReader);
       }
       // Without indexed access, no properties or geometry are read. The methods return an empty
       // list or false.
@@ -579,7 +581,7 @@ namespace QuariNex.Components.Model.CPI
       if (_indexedSerializer != null)
       {
         _indexedSerializer.LogToConsole = LogToConsole;
-        return _indexedSerializer.ReadCpiGeometry(object3D, cpixmlFile, cpiXmlReader);
+        return _indexedSerializer.ReadCpiGeometry(object3D, IndexedDataFile, cpiXmlReader);
       }
       return false;
     }
@@ -612,6 +614,8 @@ namespace QuariNex.Components.Model.CPI
         return readCpixmlFiles;
       }
 
+      // Parts are keyed by their full path, as the building-structure lookup expects.
+      modelPath = Path.GetFullPath(modelPath);
       _isReading = true;
       try
       {
@@ -1002,11 +1006,6 @@ namespace QuariNex.Components.Model.CPI
 
     public void AppendProjectFromFiles(Dictionary<string, CpiObjects> cpiXmlFileMap, CpiXmlReaderBase cpiXmlReader)
     {
-      // _isReading is set before the early returns, so an empty map or a null reader leaves it
-      // true, and CancelReading then still takes effect. A successful call resets it after
-      // reading.
-      _isReading = true;
-
       if (cpiXmlFileMap.Count() == 0)
       {
         return;
@@ -1017,6 +1016,7 @@ namespace QuariNex.Components.Model.CPI
         return;
       }
 
+      _isReading = true;
       ReadProjectFromFiles(cpiXmlFileMap.Keys, cpiXmlFileMap, false, cpiXmlReader);
 
       _isReading = false;
@@ -1302,7 +1302,8 @@ namespace QuariNex.Components.Model.CPI
       if (IndexedAccess && MergedModel != null)
       {
         _indexedSerializer.LogToConsole = LogToConsole;
-        _indexedSerializer.CreateIndexedCpiModel(MergedModel, "$mergedCpiData.cpixml");
+        _indexedSerializer.RemoveFile(IndexedDataFile); // a re-read model replaces its index
+        _indexedSerializer.CreateIndexedCpiModel(MergedModel, IndexedDataFile);
       }
 
     }

@@ -162,31 +162,22 @@ namespace QuariNex.Components.Model.Diagnostics
         }
 
         /// <summary>
-        /// The points are printed by PrintVertex, which opens the file itself while this writer is
-        /// still open; the counts and blank line come from this method.
+        /// The count line, one line per point (printed by PrintVertex) and a blank line, each
+        /// appended by its own call so that no writer is open while another appends.
         /// </summary>
         public static long PrintIVertexList(List<IVertex> vertices)
         {
             Vertex vtx = null;
-            using (StreamWriter sw = File.AppendText(FILE_NAME))
+            int Cnt = vertices.Count();
+            PrintString(string.Format("vtx-List: number of points = {0}", Cnt));
+            for (int i = 0; i < Cnt; i++)
             {
-                if (sw != null)
-                {
-                    int Cnt = vertices.Count();
-                    sw.WriteLine("vtx-List: number of points = {0}", Cnt);
-                    for (int i = 0; i < Cnt; i++)
-                    {
-                        // Entries that are not Vertex become null and PrintVertex writes nothing
-                        // for them, so printed indices can have gaps.
-                        vtx = vertices[i] as Vertex;
-                        PrintVertex(i, vtx);
-                    }
-                    sw.WriteLine("");
-                    sw.Close();
-                    return 0;
-                }
+                // Entries that are not Vertex become null and PrintVertex writes nothing
+                // for them, so printed indices can have gaps.
+                vtx = vertices[i] as Vertex;
+                PrintVertex(i, vtx);
             }
-            return 1;
+            return PrintString("");
         }
         /// <summary>
         /// Keys can be vertices mapped to triangles or triangles mapped to vertices; other key

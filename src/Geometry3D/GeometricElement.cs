@@ -212,17 +212,16 @@ namespace QuariNex.Components.Model.Geometry3D
     }
 
     /// <summary>
-    /// The octree is cleared and then refilled by iterating over it. This depends on how the
-    /// iterator behaves after Clear, since the vertices are not copied out first.
+    /// The iterator copies the vertices before the octree is cleared, then refills it without p.
     /// </summary>
     protected void RemoveVertex(Point p)
     {
       ClearBoundingBox();
 
       Octree o = Geometry.Vertices;
+      OctreeIterator i = GetVertexIterator();
       o.Clear();
 
-      OctreeIterator i = GetVertexIterator();
       while (i.Next() != null)
         if (!i.CurrentPoint.IsEqual(p)) o.Insert(i.CurrentPoint);
     }

@@ -1771,7 +1771,7 @@ namespace QuariNex.Components.Model.Geometry3D
         /// If it is null, no translation will be done</param>
         public void NormalizeGeometry(EUnit currentUnit, AMatrix rotationMatrix, Point translationVector)
         {
-            if (currentUnit != QuariNex.Components.Model.CPI.Core.BaseUnit)
+            if (currentUnit != QuariNex.Components.Model.CPI.Core.BaseUnit || (rotationMatrix != null && translationVector != null))
             {
                 var vertices = Vertices;
                 foreach (IVertex v in vertices)

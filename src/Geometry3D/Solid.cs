@@ -183,14 +183,14 @@ namespace QuariNex.Components.Model.Geometry3D
         }
 
         /// <summary>
-        /// A single tessellated face is enough to treat the solid as curved; a solid with no faces
-        /// is not curved.
+        /// A single curved face is enough to treat the solid as curved; a solid with no faces is
+        /// not curved.
         /// </summary>
         public bool IsCurved()
         {
             foreach (Face f in FaceList)
             {
-                if (f.Shape == EFaceShape.Tessellation)
+                if (f.Shape == EFaceShape.Curved)
                 {
                     return true;
                 }

@@ -303,6 +303,7 @@ namespace QuariNex.Components.Model.UnitSection
       {
         case ERoundMode.CEILING:
           return ret2;
+        case ERoundMode.Commercial:
         case ERoundMode.NEAREST:
           // The 1e-14 relative tolerance makes an exact halfway case round up, so 0.125 with two
           // decimals gives 0.13.

@@ -116,5 +116,19 @@ namespace QuariNex.Components.Model.Tests
             project.SetUpCoreModels(folder);
             return project;
         }
+
+        /// <summary>
+        /// Writes the part, reads it back through a project as a host does and returns the part
+        /// read; written is the file's text, rewritten the text of the part read written again.
+        /// </summary>
+        public static CpiObjects RoundTrip(CpiObjects part, out string written, out string rewritten)
+        {
+            string folder = NewFolder();
+            string file = Write(part, folder, "part.cpixml");
+            CpiObjects back = ReadFolder(folder, out CpiXmlReaderBase reader).CoreModelModelPart[file.ToLower()];
+            written = File.ReadAllText(file);
+            rewritten = File.ReadAllText(Write(back, NewFolder(), "part.cpixml"));
+            return back;
+        }
     }
 }

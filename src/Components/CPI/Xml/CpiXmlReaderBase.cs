@@ -160,7 +160,7 @@ namespace QuariNex.Components.CPI.Xml
                     while (r.Read())
                     {
                         if (r.NodeType == XmlNodeType.Element && r.LocalName != "context" && r.LocalName != "geometry"
-                            && r.GetAttribute("ref") == null)
+                            && !(r.AttributeCount == 1 && r.GetAttribute("ref") != null))
                         {
                             string id = r.GetAttribute("id");
                             if (id != null)
@@ -331,11 +331,18 @@ namespace QuariNex.Components.CPI.Xml
             foreach (XAttribute a in el.Attributes())
             {
                 string n = a.Name.LocalName;
-                if (n == "ref" || (skip != null && skip.Contains(n)))
+                if (skip != null && skip.Contains(n))
                 {
                     continue;
                 }
                 PropertyInfo p = CpiXmlWriter.FindProp(target.GetType(), n);
+                MethodInfo set = p == null ? target.GetType().GetMethod("Set" + n, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase, null, new[] { typeof(string) }, null) : null;
+                if (set != null && target.GetType().GetMethod("Get" + n, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase, null, Type.EmptyTypes, null) != null)
+                {
+                    // the writer's Get…/Set… string pair
+                    set.Invoke(target, new object[] { a.Value });
+                    continue;
+                }
                 if (p == null || p.GetSetMethod() == null || !CpiXmlWriter.IsScalar(p.PropertyType))
                 {
                     continue;
@@ -469,7 +476,8 @@ namespace QuariNex.Components.CPI.Xml
             {
                 return;
             }
-            string reference = (string)el.Attribute("ref");
+            // a reference carries only the ref attribute; a record may have a Ref member of its own (schedule)
+            string reference = el.Attributes().Count() == 1 ? (string)el.Attribute("ref") : null;
             if (reference != null)
             {
                 string key = name + "|" + reference;
@@ -579,6 +587,7 @@ namespace QuariNex.Components.CPI.Xml
             Type t = target.GetType();
             string key = t.FullName + "|" + p.Name + "|" + item.GetType().FullName;
             MethodInfo add = _addMethods.GetOrAdd(key, k => t.GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .Concat(t.GetInterfaces().SelectMany(i => i.GetMethods()))
                 .Where(m => m.Name.StartsWith("Add") && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsAssignableFrom(item.GetType()))
                 .OrderByDescending(m => CommonPrefix(m.Name.Substring(3), p.Name))
                 .ThenByDescending(m => m.GetParameters()[0].ParameterType.IsInterface)
@@ -595,7 +604,8 @@ namespace QuariNex.Components.CPI.Xml
                 }
                 return;
             }
-            System.Collections.IList list = CpiXmlWriter.Get(p, target) as System.Collections.IList;
+            // only a member declared as a list is filled directly; a sequence view (BsItem.ObjectList) is derived
+            System.Collections.IList list = typeof(System.Collections.IList).IsAssignableFrom(p.PropertyType) ? CpiXmlWriter.Get(p, target) as System.Collections.IList : null;
             if (list != null && !list.IsReadOnly && !list.IsFixedSize)
             {
                 list.Add(item);

@@ -208,7 +208,9 @@ namespace QuariNex.Components.CPI.Xml
 
         internal static PropertyInfo[] Props(Type t)
         {
+            // interface properties come after the public ones, so explicit implementations (views) are seen too
             return _props.GetOrAdd(t, type => type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Concat(type.GetInterfaces().SelectMany(i => i.GetProperties()))
                 .Where(p => p.GetIndexParameters().Length == 0 && p.GetGetMethod() != null)
                 .GroupBy(p => p.Name).Select(g => g.First()).ToArray());
         }
@@ -422,6 +424,16 @@ namespace QuariNex.Components.CPI.Xml
                     done.Add(AttrName(p.Name));
                 }
             }
+            // a string kept through a Get…/Set… method pair (ClashGroup's set reference) is an attribute too
+            foreach (MethodInfo g in obj.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name.StartsWith("Get") && m.ReturnType == typeof(string) && m.GetParameters().Length == 0))
+            {
+                string n = AttrName(g.Name.Substring(3));
+                string s = obj.GetType().GetMethod("Set" + g.Name.Substring(3), new[] { typeof(string) }) != null && !done.Contains(n) ? (string)g.Invoke(obj, null) : null;
+                if (s != null)
+                {
+                    writer.WriteAttributeString(n, s);
+                }
+            }
         }
 
         private void WriteAttributesAndChildren(object obj, XmlWriter writer, MethodInfo factoryMethod)
@@ -436,7 +448,8 @@ namespace QuariNex.Components.CPI.Xml
                 {
                     continue;
                 }
-                if ((p.Name == "BsSection" && !_writeBs) || IsEmptySection(value))
+                // a section is written once: back-references (a merged property section's ParentSection) are skipped
+                if ((p.Name == "BsSection" && !_writeBs) || IsEmptySection(value) || !_written.Add(value))
                 {
                     continue;
                 }
@@ -446,7 +459,8 @@ namespace QuariNex.Components.CPI.Xml
             }
             foreach (PropertyInfo p in props)
             {
-                if (p.GetSetMethod() == null || ElementType(p.PropertyType) != null)
+                // a member with an id beside it (a bs item's Container and ContainerID) is kept by the id
+                if (p.GetSetMethod() == null || ElementType(p.PropertyType) != null || FindProp(obj.GetType(), p.Name + "ID") != null)
                 {
                     continue;
                 }

@@ -38,9 +38,9 @@ namespace QuariNex.Components.Localization.Properties
         /// <summary>Value: negative.</summary>
         public static string Components_TXT_NegativeTrue => "Yes";
         /// <summary>Default name of a new object set.</summary>
-        public static string Components_TXT_NewObjectSet => "New object set";
+        public static string Components_TXT_NewObjectSet => "New object set {0}";
         /// <summary>Default name of a new smart set.</summary>
-        public static string Components_TXT_NewSmartSet => "New smart set";
+        public static string Components_TXT_NewSmartSet => "New smart set {0}";
         /// <summary>A value outside its range.</summary>
         public static string Components_TXT_OutOfRange => "The value is out of range.";
         /// <summary>A required value is missing.</summary>

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using QuariNex.Components.CPI;
+using QuariNex.Components.CPI.Xml;
+using QuariNex.Components.Model.CPI;
+using QuariNex.Components.Model.Geometry3D;
+using QuariNex.Components.Model.Ui;
+using QuariNex.Components.Model.WorkingSpaces;
+using Xunit;
+
+namespace QuariNex.Components.Model.Tests
+{
+    public class WorkingSpaceTests
+    {
+        private static double[] Extent(IObject3D obj)
+        {
+            IVertex[] v = obj.Vertices.ToArray();
+            return new[] { v.Min(p => p.X), v.Max(p => p.X), v.Min(p => p.Y), v.Max(p => p.Y), v.Min(p => p.Z), v.Max(p => p.Z) }
+                .Select(d => Math.Round(d, 6)).ToArray();
+        }
+
+        private static WorkingSpace Around(Object3D parent, EWorkingSpaceType type)
+        {
+            WorkingSpace ws = new WorkingSpace { Parent = parent, Type = type, Right = 1, Left = 2, Back = 3, Front = 4, Top = 5, Bottom = 6 };
+            ws.WorkingSpaceObject = new Object3D("ws-1", "ws", Model.CPI.Core.BaseUnit);
+            ws.UpdateWorkingSpaceObject();
+            return ws;
+        }
+
+        [Fact]
+        public void BoxAndOutlineGrowAroundTheObject()
+        {
+            Object3D cube = TestModels.Cube("cube", 0, 0, 0, 10);
+            WorkingSpace box = Around(cube, EWorkingSpaceType.BBox);
+            Assert.Equal(8, box.WorkingSpaceObject.Vertices.Count());
+            Assert.Equal(new double[] { -2, 11, -4, 13, -6, 15 }, Extent(box.WorkingSpaceObject));
+
+            // the outline copies the mesh and pushes it out by Right, Back and Top on both sides
+            WorkingSpace outline = Around(cube, EWorkingSpaceType.OutLine);
+            Assert.Equal(new double[] { -1, 11, -3, 13, -5, 15 }, Extent(outline.WorkingSpaceObject));
+            Assert.Equal(new double[] { 0, 10, 0, 10, 0, 10 }, Extent(cube));
+
+            // a new definition is taken over except for its NaN values
+            box.UpdateDefinition(new WorkingSpace { Right = 0, Left = double.NaN, Back = 0, Front = 0, Top = 0, Bottom = 0, Type = null }, true);
+            Assert.Equal(new double[] { -2, 10, 0, 10, 0, 10 }, Extent(box.WorkingSpaceObject));
+            Assert.Equal(EWorkingSpaceType.BBox, box.Type);
+
+            // without a parent nothing is built
+            WorkingSpace orphan = new WorkingSpace { WorkingSpaceObject = new Object3D("ws-2", "ws", Model.CPI.Core.BaseUnit) };
+            orphan.UpdateWorkingSpaceObject();
+            Assert.Equal(0, orphan.WorkingSpaceObject.Vertices.Count());
+        }
+
+        private static void Run(WorkingSpacesModel model, Action start, List<WorkingSpaceProcessArgs.EProcessState> states)
+        {
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                start();
+                Assert.True(SpinWait.SpinUntil(() => !model.IsWorkingSpacesProcessRunning, 20000));
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+            lock (states)
+            {
+                Assert.Equal(WorkingSpaceProcessArgs.EProcessState.Done, states.Last());
+            }
+        }
+
+        [Fact]
+        public void WorkingSpacesAreCreatedAppliedShownAndDeleted()
+        {
+            string folder = TestModels.TwoPartFolder();
+            Project project = TestModels.ReadFolder(folder, out CpiXmlReaderBase reader);
+            GuiModel<string, CpiObject, GuiElementObject> gui = project.GuiModelCpiObject;
+            WorkingSpacesModel model = new WorkingSpacesModel(project);
+            model.CreateWorkingSpaceModelPart(null, folder);
+            List<WorkingSpaceProcessArgs.EProcessState> states = new List<WorkingSpaceProcessArgs.EProcessState>();
+            model.DispatchWorkingSpaceProcess += a => { lock (states) { states.Add(a.State); } };
+            model.WorkingSpaceDefinition.Top = 1;
+
+            gui.Select(gui.FindGuiElement("wall-1"));
+            gui.Select(gui.FindGuiElement("c-walls"));   // a plain container gets none
+            Run(model, model.CreateWsFromSelected, states);
+            Assert.Equal(WorkingSpaceProcessArgs.EProcessState.Started, states.First());
+            Object3D ws = model.CoreWorkingSpaceObjects.Single();
+            Assert.Same(ws, model.WsContainer.Objects3D.Single());
+            Assert.True(gui.FindGuiElement(ws.ID).IsWorkingSpaceObject);
+            Assert.Equal(new double[] { 0, 10, 0, 10, 0, 11 }, Extent(ws));
+
+            model.HideAllWs();
+            Assert.False(gui.FindGuiElement(ws.ID).Visible);
+            model.ShowWsOfSelectedObjects();
+            Assert.True(gui.FindGuiElement(ws.ID).Visible);
+
+            model.WorkingSpaceDefinition.Top = 2;
+            Run(model, () => model.ApplyWsProperties(new[] { ws }), states);
+            Assert.Equal(new double[] { 0, 10, 0, 10, 0, 12 }, Extent(ws));
+
+            Run(model, () => model.DeleteWorkingSpaces(new[] { ws }), states);
+            Assert.Empty(model.CoreWorkingSpaceObjects);
+            Assert.Null(project.FindObject(ws.ID));
+            Assert.Empty(model.WsContainer.Objects3D);
+        }
+    }
+}
