@@ -2,8 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using QuariNex.Components.CPI.Common;
 using QuariNex.Components.CPI;
+using QuariNex.Components.CPI.Common;
 using QuariNex.Components.Model.CPI;
 using QuariNex.Components.Model.Geometry3D;
 using QuariNex.Components.Model.Visualisation;
@@ -66,9 +66,8 @@ namespace QuariNex.Components.Model.Tests
             {
                 Assert.False(view.IsValid(new ValidationContext(true, new DefaultValidationLogging(stream))));
                 string log = Encoding.UTF8.GetString(stream.ToArray());
-                Assert.Contains("out of range", log);
-                Assert.Contains("A", log);
-                Assert.Contains("N", log);
+                Assert.Contains("Property 'A' with value '1.5'", log);
+                Assert.Contains("Property 'N'", log);
             }
             Assert.True(view.IsValid(new ValidationContext(false, null)));
             Assert.True(new Color(0, 0, 0, 1.000001f).IsValid(new ValidationContext(true, null)));
