@@ -20,6 +20,7 @@ namespace QuariNex.Components.Model.Tests
             Assert.Empty(comparer.ChangedElements);
             Assert.Empty(comparer.ChangedAttributeObjects);
             Assert.Equal(8, ((Object3D)actual.FindObject("wall-2")).VerticesCount);
+            Assert.True(((Object3D)actual.FindObject("wall-2")).IsReadOnly);
             Assert.Equal(2, ((ObjectSet)actual.FindSet("set-walls")).ElementList.Count());
         }
 
@@ -31,6 +32,7 @@ namespace QuariNex.Components.Model.Tests
             string target = TestModels.NewFolder();
             File.WriteAllText(Path.Combine(target, "walls.cpixml"), "old content");
             project.AddCpiObjects("unnamed", new CpiObjects());
+            ((Object3D)project.FindObject("wall-2")).IsReadOnly = true;
 
             project.WritingBuildingStructureEnabled = false;
             project.WriteProjectToXML(target);

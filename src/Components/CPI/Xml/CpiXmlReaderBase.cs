@@ -506,13 +506,18 @@ namespace QuariNex.Components.CPI.Xml
             {
                 return;
             }
-            SetAttributes(obj, el, new HashSet<string>(ps.Select(p => CpiXmlWriter.AttrName(p.Name)), StringComparer.OrdinalIgnoreCase));
+            // a read-only vertex set takes no new vertices, so that flag is set once the geometry is in
+            SetAttributes(obj, el, new HashSet<string>(ps.Select(p => CpiXmlWriter.AttrName(p.Name)).Append("isReadOnly"), StringComparer.OrdinalIgnoreCase));
             string id = CpiXmlWriter.GetId(obj);
             if (id != null)
             {
                 _ids[name + "|" + id] = obj;
             }
             ReadContent(obj, el, path, section);
+            if (el.Attribute("isReadOnly") != null)
+            {
+                SetAttributes(obj, new XElement(el.Name, el.Attribute("isReadOnly")), null);
+            }
             attach(obj);
         }
 
