@@ -180,6 +180,7 @@ namespace QuariNex.Components.Model.CPI
             AddMissing(part.WbsSection.WbsList, merged.WbsSection.WbsList, merged.WbsSection.AddWbs);
             AddMissing(part.WbsSection.QtoItems, merged.WbsSection.QtoItems, merged.WbsSection.AddQtoItem);
             AddMissing(part.WbsSection.QtoInstances, merged.WbsSection.QtoInstances, merged.WbsSection.AddQtoInstance);
+            AddMissing(part.WbsSection.QtoItemData, merged.WbsSection.QtoItemData, merged.WbsSection.AddQtoItemData);
 
             AddMissing(part.BsSection.BsItems, merged.BsSection.BsItems, merged.BsSection.AddBsItem);
             AddMissing(part.BsSection.BsTypes, merged.BsSection.BsTypes, merged.BsSection.AddBsType);

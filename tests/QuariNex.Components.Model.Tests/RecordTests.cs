@@ -58,6 +58,11 @@ namespace QuariNex.Components.Model.Tests
             wbsSection.AddWbs(wbs);
             wbsSection.AddQtoItem(item);
             wbsSection.AddQtoInstance(new QtoInstance("q1", "Q") { ItemID = "i1", ObjID = "o1", PosID = "p1", Value = 2.5, Unit = "m3" });
+            ItemData data = new ItemData("i1", "Concrete");
+            Formula formula = new Formula(true, true, "L*B*H", "(V)");
+            formula.AddResult(new Result { ObjID = "o1", Value = 2.5 });
+            data.AddFormula(formula);
+            wbsSection.AddQtoItemData(data);
 
             PerformanceFactorGroup group = new PerformanceFactorGroup("pg1", "Concrete work", "per m3");
             group.AddPerfFactor(new PerformanceFactor("pf1", "Pouring") { Unit = "h/m3", Effort = new Effort(1, 2, "h"), CrewSize = new CrewSize(2, 4) });
@@ -91,6 +96,7 @@ namespace QuariNex.Components.Model.Tests
             Category category = (Category)((Wbs)back.WbsSection.WbsList.Single()).Categories.Single();
             Assert.Equal("01.001", ((Position)category.Positions.Single()).RNoPart);
             Assert.NotNull(((Item)back.WbsSection.QtoItems.Single()).FindItem("i2"));
+            Assert.Equal(2.5, ((Formula)((ItemData)back.WbsSection.QtoItemData.Single()).FormulaList.Single()).FindResult("o1").Value);
             PerformanceFactorGroup group = (PerformanceFactorGroup)back.FitSection.PerformanceFactorGroups.Single();
             Assert.Equal((uint?)4, ((CrewSize)((PerformanceFactor)group.PerfFactors.Single()).CrewSize).Max);
         }

@@ -50,7 +50,7 @@ namespace QuariNex.Components.Model.Tests
             // without a parent nothing is built
             WorkingSpace orphan = new WorkingSpace { WorkingSpaceObject = new Object3D("ws-2", "ws", Model.CPI.Core.BaseUnit) };
             orphan.UpdateWorkingSpaceObject();
-            Assert.Equal(0, orphan.WorkingSpaceObject.Vertices.Count());
+            Assert.Empty(orphan.WorkingSpaceObject.Vertices);
         }
 
         private static void Run(WorkingSpacesModel model, Action start, List<WorkingSpaceProcessArgs.EProcessState> states)

@@ -3,13 +3,14 @@ using System.Collections.Generic;
 namespace QuariNex.Components.CPI
 {
     /// <summary>
-    /// WBS section: work breakdown structures, QTO items and QTO instances.
+    /// WBS section: work breakdown structures, QTO items, item data and QTO instances.
     /// </summary>
     public class CpiWbsSection : CpiSection, ICpiWbsSection
     {
         private readonly List<IWbs> _wbsList = new List<IWbs>();
         private readonly List<IItem> _qtoItems = new List<IItem>();
         private readonly List<IQtoInstance> _qtoInstances = new List<IQtoInstance>();
+        private readonly List<IItemData> _qtoItemData = new List<IItemData>();
 
         /// <summary>Adds a WBS.</summary>
         public void AddWbs(IWbs wbs)
@@ -47,10 +48,22 @@ namespace QuariNex.Components.CPI
             get { return _qtoInstances; }
         }
 
+        /// <summary>Adds the data (formulas and their results) of a QTO item.</summary>
+        public void AddQtoItemData(IItemData data)
+        {
+            _qtoItemData.Add(data);
+        }
+
+        /// <summary>The data of the QTO items.</summary>
+        public IEnumerable<IItemData> QtoItemData
+        {
+            get { return _qtoItemData; }
+        }
+
         /// <summary>True when no record of any kind is held.</summary>
         public override bool IsEmpty()
         {
-            return base.IsEmpty() && AllEmpty(_wbsList, _qtoItems, _qtoInstances);
+            return base.IsEmpty() && AllEmpty(_wbsList, _qtoItems, _qtoInstances, _qtoItemData);
         }
     }
 }

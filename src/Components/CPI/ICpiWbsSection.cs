@@ -19,5 +19,9 @@ namespace QuariNex.Components.CPI
         void AddQtoInstance(IQtoInstance instance);
         /// <summary>QTO instances.</summary>
         IEnumerable<IQtoInstance> QtoInstances { get; }
+        /// <summary>Adds the data of a QTO item.</summary>
+        void AddQtoItemData(IItemData data);
+        /// <summary>The data of the QTO items.</summary>
+        IEnumerable<IItemData> QtoItemData { get; }
     }
 }
