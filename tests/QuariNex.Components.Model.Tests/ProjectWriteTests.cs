@@ -52,6 +52,17 @@ namespace QuariNex.Components.Model.Tests
         }
 
         [Fact]
+        public void MergedModelIsWrittenWithItsProperties()
+        {
+            Project project = TestModels.ReadFolder(TestModels.TwoPartFolder(), out CpiXmlReaderBase reader);
+            string merged = Path.Combine(TestModels.NewFolder(), "merged.cpixml");
+            project.WriteMergedModel(merged, new CpiContext(), reader);
+
+            ICpiPropertySection back = new Project("tests").ReadSingleCpiXml(merged, reader).ObjectSection.PropertySection;
+            Assert.Equal(new[] { "slab-1", "wall-1", "wall-2" }, back.PropertyList.Select(p => p.ObjID).OrderBy(id => id));
+        }
+
+        [Fact]
         public void ImportReplacesTargetsAndRestoresThemOnFailure()
         {
             string source = TestModels.TwoPartFolder();

@@ -478,10 +478,11 @@ namespace QuariNex.Components.CPI.Xml
                 WriteObject3DData((IObject3D)obj, writer, ((IObject3D)obj).Unit, false);
                 return;
             }
-            // several members may show the same items (views); each item goes under the first one only
+            // several members may show the same items (views); each item goes under the first one only,
+            // a property section's under the contract's PropertyList, which every property section reads
             HashSet<object> seen = new HashSet<object>(ReferenceEqualityComparer.Instance);
             HashSet<string> seenIds = new HashSet<string>();
-            foreach (PropertyInfo p in props)
+            foreach (PropertyInfo p in props.OrderByDescending(x => obj is ICpiPropertySection && x.Name == "PropertyList"))
             {
                 Type et = ElementType(p.PropertyType);
                 if (et == null)
