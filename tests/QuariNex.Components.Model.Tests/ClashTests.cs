@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using QuariNex.Components.CPI;
 using QuariNex.Components.CPI.Xml;
@@ -39,8 +40,8 @@ namespace QuariNex.Components.Model.Tests
             Assert.Equal(0, intersections.IntersectionsCount);
         }
 
-        [Fact]
-        public void ClashReportIsReadWithItsRunsGroupsAndResolvedObjects()
+        /// <summary>Two-part folder plus "clashes.cpixml": a report whose clash points at wall-1/slab-1 and whose stack uses set-walls/set-slabs.</summary>
+        private static string ClashFolder()
         {
             string folder = TestModels.TwoPartFolder();
             CpiObjects part = new CpiObjects();
@@ -59,8 +60,13 @@ namespace QuariNex.Components.Model.Tests
             report.AddClashGroup(group);
             part.ClashSection.AddClashReport(report);
             TestModels.Write(part, folder, "clashes.cpixml");
+            return folder;
+        }
 
-            Project project = new Project("tests");
+        /// <summary>Reads the folder as a host with a clash core model does and checks the report read.</summary>
+        private static ClashDetectionCoreModel ReadAndCheckClashes(string folder, out Project project)
+        {
+            project = new Project("tests");
             project.UseMergedModel = true;
             ClashDetectionCoreModel clashes = new ClashDetectionCoreModel();
             project.AddCpiCoreModel(clashes);
@@ -79,6 +85,27 @@ namespace QuariNex.Components.Model.Tests
             ClashGroup readGroup = read.ClashGroupList.Single();
             Assert.Same(readClash, readGroup.ClashSet.FindElement("clash-1"));
             Assert.Same(readGroup, readClash.Group);
+            return clashes;
+        }
+
+        [Fact]
+        public void ClashReportIsReadWithItsRunsGroupsAndResolvedObjects()
+        {
+            ReadAndCheckClashes(ClashFolder(), out Project project);
+        }
+
+        [Fact]
+        public void ClashPartWrittenBackKeepsOtherPartsRecordsByReference()
+        {
+            string folder = ClashFolder();
+            ClashDetectionCoreModel clashes = ReadAndCheckClashes(folder, out Project project);
+            string file = Path.Combine(folder, "clashes.cpixml");
+            project.WriteSingleCpiXml(new CpiXmlWriter(), clashes.CurrentClashReportModelPart, file, false);
+
+            string written = File.ReadAllText(file);
+            Assert.DoesNotContain(" id=\"wall-1\"", written);
+            Assert.DoesNotContain(" id=\"set-slabs\"", written);
+            ReadAndCheckClashes(folder, out project);
         }
 
         [Fact]

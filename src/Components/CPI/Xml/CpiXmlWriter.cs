@@ -467,8 +467,9 @@ namespace QuariNex.Components.CPI.Xml
                 object value = Get(p, obj);
                 if (value != null && (value is IProperty || FactoryMethodFor(value.GetType()) != null))
                 {
+                    // a member typed as a plain object (a clash's LeftObject) is a reference, as in collections
                     writer.WriteStartElement(AttrName(p.Name));
-                    WriteItem(value, writer, false);
+                    WriteItem(value, writer, p.PropertyType == typeof(object) || p.PropertyType == typeof(ICpiObject));
                     writer.WriteEndElement();
                 }
             }
@@ -482,6 +483,7 @@ namespace QuariNex.Components.CPI.Xml
             // a property section's under the contract's PropertyList, which every property section reads
             HashSet<object> seen = new HashSet<object>(ReferenceEqualityComparer.Instance);
             HashSet<string> seenIds = new HashSet<string>();
+            HashSet<string> ownIds = new HashSet<string>(props.Where(p => ElementType(p.PropertyType) == typeof(string)).Select(p => Get(p, obj)).Where(v => v != null).SelectMany(v => Items(v).OfType<string>()));
             foreach (PropertyInfo p in props.OrderByDescending(x => obj is ICpiPropertySection && x.Name == "PropertyList"))
             {
                 Type et = ElementType(p.PropertyType);
@@ -512,8 +514,9 @@ namespace QuariNex.Components.CPI.Xml
                     }
                     continue;
                 }
-                // members typed as plain objects (ICpiObject, object) are references, not owned children
-                bool refOnly = et == typeof(object) || et == typeof(ICpiObject);
+                // members typed as plain objects (ICpiObject, object) are references, not owned children,
+                // and so are records the owner also keeps by id (a clash stack's sets beside its set ids)
+                bool refOnly = et == typeof(object) || et == typeof(ICpiObject) || (items.Count > 0 && items.All(i => ownIds.Contains(GetId(i) ?? string.Empty)));
                 items = items.Where(i => i is IProperty || (FactoryMethodFor(i.GetType()) != null && (!(refOnly || _written.Contains(i)) || GetId(i) != null))).ToList();
                 if (items.Count == 0)
                 {
