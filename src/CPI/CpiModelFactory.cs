@@ -426,6 +426,11 @@ namespace QuariNex.Components.Model.CPI
             return new QuariNex.Components.Model.BuildingStructure.BsItem(id, name);
         }
 
+        public IWorkingSpace CreateWorkingSpaceInstance()
+        {
+            return new QuariNex.Components.Model.WorkingSpaces.WorkingSpace();
+        }
+
         #endregion
     }
 }

@@ -107,5 +107,34 @@ namespace QuariNex.Components.Model.Tests
             Assert.Null(project.FindObject(ws.ID));
             Assert.Empty(model.WsContainer.Objects3D);
         }
+
+        [Fact]
+        public void WorkingSpacesAreWrittenAndReadBack()
+        {
+            string folder = TestModels.TwoPartFolder();
+            Project project = TestModels.ReadFolder(folder, out CpiXmlReaderBase reader);
+            WorkingSpacesModel model = new WorkingSpacesModel(project);
+            model.CreateWorkingSpaceModelPart(null, folder);
+            List<WorkingSpaceProcessArgs.EProcessState> states = new List<WorkingSpaceProcessArgs.EProcessState>();
+            model.DispatchWorkingSpaceProcess += a => { lock (states) { states.Add(a.State); } };
+            model.WorkingSpaceDefinition.Type = EWorkingSpaceType.OutLine;
+            model.WorkingSpaceDefinition.Top = 0.5;
+            model.WorkingSpaceDefinition.RotationZ = 30;
+            Run(model, () => model.CreateWsFromGeometryObjects(new[] { "wall-1", "wall-2", "slab-1" }.Select(id => (CpiObject)project.FindObject(id))), states);
+            string file = model.ModelPart.Context.CpiFileNameAndPath;
+            project.WriteSingleCpiXml(new CpiXmlWriter(), model.ModelPart, file, false);
+
+            Project back = TestModels.ReadFolder(folder, out reader);
+            WorkingSpacesModel backModel = new WorkingSpacesModel(back);
+            backModel.SetUpCoreModels(back.CoreModelModelPart[file.ToLower()], false, folder);
+            Assert.Equal(3, backModel.CoreModelWorkingSpace.Count);
+            foreach (WorkingSpace ws in model.CoreModelWorkingSpace.Values)
+            {
+                WorkingSpace read = backModel.CoreModelWorkingSpace.FindObject(ws.WorkingSpaceObjectID);
+                Assert.Equal(new object[] { ws.ParentID, EWorkingSpaceType.OutLine, 0.5, 30.0 }, new object[] { read.ParentID, read.Type, read.Top, read.RotationZ });
+                Assert.Same(back.FindObject(ws.ParentID), read.Parent);
+                Assert.Equal(Extent(ws.WorkingSpaceObject), Extent(read.WorkingSpaceObject));
+            }
+        }
     }
 }

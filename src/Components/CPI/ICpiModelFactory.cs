@@ -155,5 +155,7 @@ namespace QuariNex.Components.CPI
         IBsType CreateBsTypeInstance(string id, string name);
         /// <summary>CreateBsItemInstance.</summary>
         IBsItem CreateBsItemInstance(string id, string name);
+        /// <summary>CreateWorkingSpaceInstance.</summary>
+        IWorkingSpace CreateWorkingSpaceInstance();
     }
 }
