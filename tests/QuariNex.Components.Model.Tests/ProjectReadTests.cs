@@ -129,13 +129,16 @@ namespace QuariNex.Components.Model.Tests
             CpiXmlReaderBase reader = NewReader();
             project.ReadProjectFromFiles(new[] { walls }, null, reader);
             CpiObjects part = project.CoreModelModelPart[walls.ToLower()];
-            TestModels.Write(TestModels.Part("walls", new DateTime(2024, 3, 1), TestModels.Cube("wall-9", 0, 0, 0, 10)), folder, "walls.cpixml");
+            TestModels.Write(TestModels.Part("walls", new DateTime(2024, 3, 1), TestModels.Cube("wall-9", 0, 0, 0, 10), TestModels.Cube("wall-1", 0, 0, 0, 20)), folder, "walls.cpixml");
 
             reader.ReadMode = CpiXmlReaderBase.EReadMode.AppendIfNewerContent;
             project.UpdateProjectFromFiles(new[] { walls }, reader);
             Assert.Same(part, project.CoreModelModelPart[walls.ToLower()]);
             Assert.Equal(new[] { "wall-1", "wall-2", "wall-9" }, part.ObjectSection.GetGeometryObjects().Select(o => o.ID).OrderBy(id => id));
             Assert.NotNull(project.FindProperty("wall-9", "Material"));
+            // the newer mesh of a known object replaces its old one
+            Object3D wall = (Object3D)project.FindObject("wall-1");
+            Assert.Equal(new[] { 12.0, 8, 20 }, new double[] { wall.TrianglesCount, wall.VerticesCount, wall.UpdateBoundingBox().maxX });
         }
 
         [Fact]

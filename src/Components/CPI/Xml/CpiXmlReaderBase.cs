@@ -810,6 +810,12 @@ namespace QuariNex.Components.CPI.Xml
                     object existing;
                     if (id != null && known.TryGetValue(id, out existing))
                     {
+                        // a known object takes the newer mesh in place of its own
+                        QuariNex.Components.Model.Geometry3D.Object3D mesh = existing as QuariNex.Components.Model.Geometry3D.Object3D;
+                        if (mesh != null)
+                        {
+                            mesh.ClearGeometry();
+                        }
                         MergeInto(s, existing, skip);
                     }
                     else if (s is string ? !CpiXmlWriter.Items(dv).Cast<object>().Contains(s) : true)
