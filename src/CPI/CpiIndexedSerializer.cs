@@ -375,8 +375,8 @@ public class CpiIndexedSerializer : ICpiIndexedSerializer
       GeometryProperties geoProperties = new GeometryProperties();
       geoProperties.RefID = object3D.ID;
       geoProperties.GeometryXMLData = material;
-      // Geometry is built in the current base unit, the same unit it was written with in
-      // ConvertToCpiXmlFragment.
+      // The fragment was written in the current base unit in ConvertToCpiXmlFragment; the mesh is
+      // built in the object's own unit.
       cpiXmlReader.BuildGeometry(object3D, geoProperties, Core.BaseUnit.ToString());
       geoCreated = true;
     }

@@ -326,11 +326,26 @@ namespace QuariNex.Components.Model.Tests
             Assert.Equal(new[] { -1.0, 0, 5, 0, 1, 6 }, new[] { bb.minX, bb.minY, bb.minZ, bb.maxX, bb.maxY, bb.maxZ }.Select(d => Math.Round(d, 6)));
         }
 
+        /// <summary>A cube of the given size in the given unit.</summary>
+        private static Object3D CubeIn(string id, Util.EUnit unit, double size)
+        {
+            Object3D cube = new Object3D(id, id, unit);
+            cube.CopyGeometryFrom(TestModels.Cube(id, 0, 0, 0, size));
+            return cube;
+        }
+
+        /// <summary>The object's bounding box in cm, rounded.</summary>
+        private static IEnumerable<double> BoxInCm(Object3D obj)
+        {
+            BoundingBox bb = obj.UpdateBoundingBox();
+            return new[] { bb.minX, bb.minY, bb.minZ, bb.maxX, bb.maxY, bb.maxZ }.Select(d => Math.Round(d * Util.Unit.Scale(obj.Unit), 6));
+        }
+
         [Fact]
         public void ReadingAppliesTheRootContainerTransformation()
         {
             string folder = TestModels.NewFolder();
-            CpiObjects part = TestModels.Part("walls", new DateTime(2024, 1, 1), TestModels.Cube("wall-1", 0, 0, 0, 10));
+            CpiObjects part = TestModels.Part("walls", new DateTime(2024, 1, 1), TestModels.Cube("wall-1", 0, 0, 0, 10), CubeIn("wall-m", Util.EUnit.m, 0.1), CubeIn("wall-mm", Util.EUnit.mm, 100));
             RootContainer root = part.ObjectSection.RootContainers.Cast<RootContainer>().Single();
             root.MatrixRotation = new double[,] { { 0, -1, 0 }, { 1, 0, 0 }, { 0, 0, 1 } };
             root.Translation = new double[] { 100, 0, 0 };
@@ -342,11 +357,33 @@ namespace QuariNex.Components.Model.Tests
                 project.DoRootContainerTransformation = transform;
                 project.ReadProjectFromXml(folder, null, new CpiXmlReader(new CpiModelFactory()));
                 project.SetUpCoreModels(folder);
-                Object3D wall = (Object3D)project.CoreModelCpiObject.FindObject("wall-1");
-                BoundingBox bb = wall.UpdateBoundingBox();
-                Assert.Equal(transform ? new[] { 90.0, 0, 100, 10 } : new[] { 0.0, 0, 10, 10 },
-                             new[] { bb.minX, bb.minY, bb.maxX, bb.maxY }.Select(d => Math.Round(d, 6)));
-                Assert.Equal(8, wall.VerticesCount);
+                // the translation is in the base unit, whatever unit each geometry is in
+                foreach (string id in new[] { "wall-1", "wall-m", "wall-mm" })
+                {
+                    Object3D wall = (Object3D)project.CoreModelCpiObject.FindObject(id);
+                    Assert.Equal(transform ? new[] { 90.0, 0, 0, 100, 10, 10 } : new[] { 0.0, 0, 0, 10, 10, 10 }, BoxInCm(wall));
+                    Assert.Equal(8, wall.VerticesCount);
+                }
+            }
+        }
+
+        [Fact]
+        public void LazyGeometryIsReadInTheObjectsUnit()
+        {
+            string folder = TestModels.NewFolder();
+            string file = TestModels.Write(TestModels.Part("units", new DateTime(2024, 1, 1), CubeIn("cube-m", Util.EUnit.m, 2), CubeIn("cube-mm", Util.EUnit.mm, 30)), folder, "units.cpixml");
+            Project project = new Project("tests");
+            project.UseMergedModel = true;
+            project.IndexedAccess = true;
+            CpiXmlReaderBase reader = new CpiXmlReader(new CpiModelFactory());
+            project.ReadProjectFromXml(folder, null, reader);
+            project.SetUpCoreModels(folder);
+
+            foreach (Object3D read in new[] { "cube-m", "cube-mm" }.Select(id => (Object3D)project.FindObject(id)))
+            {
+                Object3D lazy = new Object3D(read.ID, read.ID, read.Unit);
+                Assert.True(project.ReadCpiGeometry(lazy, reader, file));
+                Assert.Equal(BoxInCm(read), BoxInCm(lazy));
             }
         }
 

@@ -289,7 +289,10 @@ namespace QuariNex.Components.CPI.Xml
             }
         }
 
-        /// <summary>Builds the object's mesh from stored geometry XML, converted to the given unit.</summary>
+        /// <summary>
+        /// Builds the object's mesh, in the object's own unit, from stored geometry XML written in
+        /// the given unit (the unit the XML names comes first).
+        /// </summary>
         public void BuildGeometry(IObject3D obj, GeometryProperties geometryProperties, string unit)
         {
             if (obj == null || geometryProperties == null || string.IsNullOrEmpty(geometryProperties.GeometryXMLData))
@@ -630,8 +633,8 @@ namespace QuariNex.Components.CPI.Xml
         private void ReadGeometry(IObject3D obj, XElement g, string unit)
         {
             double scale = 1.0;
-            string from = (string)g.Attribute("unit");
-            string to = unit ?? obj.Unit;
+            string from = (string)g.Attribute("unit") ?? unit;
+            string to = obj.Unit;
             if (!string.IsNullOrEmpty(from) && !string.IsNullOrEmpty(to) && from != to)
             {
                 scale = QuariNex.Components.Util.Unit.Scale(QuariNex.Components.Util.Unit.ToUnit(from)) / QuariNex.Components.Util.Unit.Scale(QuariNex.Components.Util.Unit.ToUnit(to));
@@ -639,20 +642,22 @@ namespace QuariNex.Components.CPI.Xml
             List<IVertex> vertices = new List<IVertex>();
             foreach (XElement v in g.Elements("v"))
             {
-                double[] p = { Num(v, "x"), Num(v, "y"), Num(v, "z") };
+                double[] p = { Num(v, "x") * scale, Num(v, "y") * scale, Num(v, "z") * scale };
                 if (_rotation != null && _translation != null)
                 {
+                    // the translation is in the base unit (cm), the scaled point in the object's unit
+                    double toCm = QuariNex.Components.Util.Unit.Scale(QuariNex.Components.Util.Unit.ToUnit(to));
                     double[] q = new double[3];
                     for (int i = 0; i < 3; i++)
                     {
-                        q[i] = _rotation[i, 0] * p[0] + _rotation[i, 1] * p[1] + _rotation[i, 2] * p[2] + _translation[i];
+                        q[i] = _rotation[i, 0] * p[0] + _rotation[i, 1] * p[1] + _rotation[i, 2] * p[2] + _translation[i] / toCm;
                     }
                     p = q;
                 }
                 IVertex vx = _factory.CreateVertexInstance();
-                vx.X = p[0] * scale;
-                vx.Y = p[1] * scale;
-                vx.Z = p[2] * scale;
+                vx.X = p[0];
+                vx.Y = p[1];
+                vx.Z = p[2];
                 vertices.Add(obj.Add(vx) ?? vx);
             }
             foreach (XElement e in g.Elements())
