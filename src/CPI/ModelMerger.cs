@@ -56,10 +56,10 @@ namespace QuariNex.Components.Model.CPI
         }
 
         /// <summary>
-        /// Registers a part's containers and objects in CoreModelCpiObject and its sets in
-        /// CoreModelCpiSet (first registration of an ID wins). Without a merged model in use its
-        /// properties are registered too, so references by ID can be followed. The reader calls this
-        /// for every part it reads.
+        /// Registers a part's containers and objects in CoreModelCpiObject, its view containers and
+        /// views as visualisation objects and its sets in CoreModelCpiSet (first registration of an
+        /// ID wins). Without a merged model in use its properties are registered too, so references
+        /// by ID can be followed. The reader calls this for every part it reads.
         /// </summary>
         public void RegisterModelPart(ICpiObjects modelPart)
         {
@@ -71,6 +71,7 @@ namespace QuariNex.Components.Model.CPI
             {
                 RegisterObjects(rc.Containers);
             }
+            RegisterViews(modelPart.ObjectSection.ViewContainers);
             foreach (ICpiSection section in Sections(modelPart))
             {
                 MergeSets(section.SetSection, null, false);
@@ -281,6 +282,23 @@ namespace QuariNex.Components.Model.CPI
                     }
                 }
                 RegisterObjects(c.Containers);
+            }
+        }
+
+        private void RegisterViews(IEnumerable<IViewContainer> containers)
+        {
+            foreach (IViewContainer vc in containers)
+            {
+                _project.RegisterVisualisationObject(vc as ICpiObject);
+                foreach (IView view in vc.Views)
+                {
+                    _project.RegisterVisualisationObject(view as ICpiObject);
+                }
+                Visualisation.ViewContainer nested = vc as Visualisation.ViewContainer;
+                if (nested != null)
+                {
+                    RegisterViews(nested.ViewContainers);
+                }
             }
         }
 

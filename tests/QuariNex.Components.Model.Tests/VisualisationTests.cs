@@ -57,6 +57,27 @@ namespace QuariNex.Components.Model.Tests
         }
 
         [Fact]
+        public void ViewsReadWithAPartAreRegistered()
+        {
+            CpiObjects part = TestModels.Part("v", new DateTime(2024, 1, 1), TestModels.Cube("o1", 0, 0, 0, 1));
+            ViewContainer views = new ViewContainer("vc-1", "Views");
+            ((IViewContainer)views).AddView(new View("v-front", "Front", true, "front.png"));
+            ((IViewContainer)views).AddView(new View("v-top", "Top", false, "top.png"));
+            ViewContainer details = new ViewContainer("vc-2", "Details");
+            ((IViewContainer)details).AddView(new View("v-detail", "Detail", false, "detail.png"));
+            views.AddViewContainer(details);
+            ((CpiObjectSection)part.ObjectSection).AddViewContainer(views);
+            string folder = TestModels.NewFolder();
+            TestModels.Write(part, folder, "views.cpixml");
+
+            Project project = TestModels.ReadFolder(folder, out _);
+            foreach (string id in new[] { "vc-1", "v-front", "v-top", "vc-2", "v-detail" })
+            {
+                Assert.Equal(id, project.FindVisualisationObject(id)?.ID);
+            }
+        }
+
+        [Fact]
         public void ColourOutOfRangeMakesTheViewInvalidWhenItsPartsAreChecked()
         {
             View view = new View("v1", "Front");
