@@ -848,10 +848,11 @@ namespace QuariNex.Components.Model.CPI
 
               if (fileModelPartMap != null)
               {
-                // The map is looked up with the lower-cased path. A file that already has a part
-                // is not reported as read, and it is reused instead of being read again, except in
-                // AppendIfNewerContent mode.
-                fileModelPartMap.TryGetValue(cpiXmlFile.ToLower(), out cpiObjectsOfAppendingPart);
+                // The map is looked up with the path as given, then lower-cased. A file that already
+                // has a part is not reported as read, and it is reused instead of being read again,
+                // except in AppendIfNewerContent mode.
+                if (!fileModelPartMap.TryGetValue(cpiXmlFile, out cpiObjectsOfAppendingPart))
+                  fileModelPartMap.TryGetValue(cpiXmlFile.ToLower(), out cpiObjectsOfAppendingPart);
               }
 
               if (cpiObjectsOfAppendingPart == null)
@@ -966,7 +967,7 @@ namespace QuariNex.Components.Model.CPI
               var fileAsLower = file.ToLower();
               ICpiContext cpiContext = new CpiContext();
 
-              if (CpiXmlReaderBase.ReadCpiXmlContext(fileAsLower, ref cpiContext))
+              if (CpiXmlReaderBase.ReadCpiXmlContext(file, ref cpiContext))
               {
                 CpiObjects cpiObjects = CoreModelModelPart.FindObject(fileAsLower);
                 if (cpiObjects != null)

@@ -78,7 +78,9 @@ namespace QuariNex.Components.Model.Tests
         [Fact]
         public void ReadsAppendsAndUpdatesFromFiles()
         {
-            string folder = TestModels.TwoPartFolder();
+            // a path with capitals: parts are keyed lower-cased, files opened as named
+            string folder = Path.Combine(TestModels.NewFolder(), "Model");
+            Directory.Move(TestModels.TwoPartFolder(), folder);
             string walls = Path.Combine(folder, "walls.cpixml");
             string slabs = Path.Combine(folder, "slabs.cpixml");
             Project project = new Project("tests");
@@ -88,15 +90,16 @@ namespace QuariNex.Components.Model.Tests
             Assert.Equal(new[] { walls.ToLower() }, project.ReadProjectFromFiles(new[] { walls }, null, reader));
             Assert.Null(project.FindObject("slab-1"));
 
-            // the map holds the parts already read, and null for the files to read
+            // the map holds the parts already read, which are not read again, and null for the files to read
+            TestModels.Write(TestModels.Part("walls", new DateTime(2024, 1, 1), TestModels.Cube("wall-9", 0, 0, 0, 10)), folder, "walls.cpixml");
             CpiObjects wallsPart = project.CoreModelModelPart[walls.ToLower()];
-            project.AppendProjectFromFiles(new Dictionary<string, CpiObjects> { { walls.ToLower(), wallsPart }, { slabs.ToLower(), null } }, reader);
+            project.AppendProjectFromFiles(new Dictionary<string, CpiObjects> { { walls, wallsPart }, { slabs, null } }, reader);
             Assert.Equal(2, project.CoreModelModelPart.Count);
             Assert.NotNull(project.FindObject("wall-1"));
+            Assert.Null(project.FindObject("wall-9"));
             Assert.NotNull(project.FindObject("slab-1"));
 
             // walls rewritten with the same created time is kept, slabs with a newer one is re-read
-            TestModels.Write(TestModels.Part("walls", new DateTime(2024, 1, 1), TestModels.Cube("wall-9", 0, 0, 0, 10)), folder, "walls.cpixml");
             TestModels.Write(TestModels.Part("slabs", new DateTime(2024, 3, 1), TestModels.Cube("slab-2", 0, 0, 20, 10)), folder, "slabs.cpixml");
             HashSet<string> read = project.UpdateProjectFromFiles(new[] { walls, slabs }, reader);
 
