@@ -41,8 +41,8 @@ namespace QuariNex.Components.Localization.Properties
         public static string Components_TXT_NewObjectSet => "New object set {0}";
         /// <summary>Default name of a new smart set.</summary>
         public static string Components_TXT_NewSmartSet => "New smart set {0}";
-        /// <summary>A value outside its range.</summary>
-        public static string Components_TXT_OutOfRange => "The value is out of range.";
+        /// <summary>A value outside its range; {0} the minimum, {1} the maximum.</summary>
+        public static string Components_TXT_OutOfRange => "The value is out of range ({0} to {1}).";
         /// <summary>A required value is missing.</summary>
         public static string Components_TXT_PropertyNotNull => "The value must not be empty.";
         /// <summary>A value is too long; {0} the maximum length.</summary>
