@@ -10,6 +10,15 @@ namespace QuariNex.Components.Model.Geometry3D
         public OOBBxy()
         { }
 
+        /// <summary>Copies the box; origin and axes are taken anew from it.</summary>
+        public override void CopyFrom(OBoundingBox box)
+        {
+            _origin = null;
+            _axis1 = null;
+            _axis2 = null;
+            base.CopyFrom(box);
+        }
+
         public void CopyFrom(OOBBxy oobbxy)
         {
             _origin = null;

@@ -486,6 +486,12 @@ namespace QuariNex.Components.Model.Tests
             tilted.UpdateOptOBB(0.001);
             tilted.UpdateOptOBBxy(0.001);
             Assert.True(tilted.CheckSlope(5));
+
+            // given a flat mesh again, the recomputed boxes follow the current geometry
+            tilted.CopyGeometryFrom(TestModels.Cube("flat", 0, 0, 0, 10));
+            tilted.UpdateOptOBB(0.001);
+            tilted.UpdateOptOBBxy(0.001);
+            Assert.False(tilted.CheckSlope(5));
         }
     }
 }

@@ -55,7 +55,7 @@ namespace QuariNex.Components.CPI
         }
 
         /// <summary>Copies origin and axes of other into this box.</summary>
-        public void CopyFrom(OBoundingBox other)
+        public virtual void CopyFrom(OBoundingBox other)
         {
             _origin.CopyFrom(other._origin);
             for (int i = 0; i < 3; i++)
