@@ -3306,6 +3306,11 @@ namespace QuariNex.Components.Model.Geometry3D
                     BuildOctreeForTrianglePosition(newTriangle, null, cpiFace, ref octTriangles, ref octPolygons, ref octFaces);
                     BuildOctreeForEdgePosition(newTriangle, ref octEdges);
                 } while (remainingTriangles.Count != 0 && prevRemainingCount <= rtCount);  // CASE 1 excluded; CASE 2 ok
+                // A triangle that found no face would leave a hole: the negative could not be cut.
+                if (remainingTriangles.Count != 0)
+                {
+                    return 1;
+                }
             }
             ResetAllTrianglesList();
             ResetAllPolygonsList();

@@ -267,6 +267,17 @@ namespace QuariNex.Components.Model.Tests
                 Assert.DoesNotContain(all, t => t.Center.X > 10 && t.Center.X < 20);
                 Assert.Equal(4, all.Count(t => t.Points.All(p => p.X == 10 || p.X == 20)));
             }
+
+            // a plain box of triangles has no face to take a door's reveal: nothing is cut, the box stays
+            Object3D box = TestModels.Cube("b", 0, 0, 0, 30);
+            Object3D door = TestModels.Cube("d", 10, 0, 0, 10);
+            door.Negative = true;
+            door.RefID = "b";
+            Container boxContainer = new Container("k2", "k2");
+            boxContainer.AddObject3D(box);
+            boxContainer.AddObject3D(door);
+            Assert.Equal(-2, box.MergeWithOpenings());
+            Assert.Equal(new[] { 8, 12 }, new[] { box.VerticesCount, box.AllTriangles().Count });
         }
 
         [Fact]
