@@ -343,6 +343,15 @@ namespace QuariNex.Components.Model.WorkingSpaces
                 return;
             }
 
+            // The parent's box (a composite's is in the base unit) is taken into the working space
+            // object's unit, in which the margins are given.
+            double scale = Util.Unit.Scale(obj3D != null ? obj3D.Unit : CPI.Core.BaseUnit) / Util.Unit.Scale(_wsObject.Unit);
+            optOBB.OriginAsVector.CopyFrom(optOBB.OriginAsVector * scale);
+            for (int i = 0; i < 3; i++)
+            {
+                optOBB.Axis(i).CopyFrom(optOBB.Axis(i) * scale);
+            }
+
             // The center is taken before the box is aligned and enlarged, so the rotation below
             // pivots about the parent's own center.
             var center = optOBB.Center;
@@ -467,9 +476,10 @@ namespace QuariNex.Components.Model.WorkingSpaces
         /// </param>
         private void CreateObjectFromOutline(Object3D obj3D, OBoundingBox obb, Point objCenter)
         {
-            // The parent's own mesh is copied and then every vertex is pushed outward along the
-            // box axes.
+            // The parent's own mesh is copied, taken into the working space object's unit, and then
+            // every vertex is pushed outward along the box axes.
             _wsObject.CopyGeometryFrom(obj3D);
+            double scale = Util.Unit.Scale(obj3D.Unit) / Util.Unit.Scale(_wsObject.Unit);
 
             Vector3 a = new Vector3(obb.Axis(0));
             a.Normalize();
@@ -486,7 +496,7 @@ namespace QuariNex.Components.Model.WorkingSpaces
 
             foreach (Point point in _wsObject.Vertices)
             {
-                Vector3 pointCoord = point.ToVector3();
+                Vector3 pointCoord = point.ToVector3() * scale;
                 pointCoord.MoveBy(-center.X, -center.Y, -center.Z);
                 pointCoord.RotateX(RotationX);
                 pointCoord.RotateY(RotationY);

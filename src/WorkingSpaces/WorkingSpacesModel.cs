@@ -1065,10 +1065,9 @@ namespace QuariNex.Components.Model.WorkingSpaces
             }
             else
             {
-                // A non-Object3D input is treated as a Container; only composite containers go on
-                // to get a working space.
+                // Of the other inputs only composite containers go on to get a working space.
                 var container = geometryObject as Geometry3D.Container;
-                if (!container.IsComposite)
+                if (container == null || !container.IsComposite)
                 {
                     return;
                 }

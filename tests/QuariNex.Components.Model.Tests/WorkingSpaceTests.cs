@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using QuariNex.Components.CPI;
@@ -72,16 +73,24 @@ namespace QuariNex.Components.Model.Tests
             }
         }
 
+        /// <summary>A working-spaces model with its model part on the two-part folder, as a host sets it up; states collects the process states.</summary>
+        private static WorkingSpacesModel NewModel(out Project project, out List<WorkingSpaceProcessArgs.EProcessState> states)
+        {
+            string folder = TestModels.TwoPartFolder();
+            project = TestModels.ReadFolder(folder, out CpiXmlReaderBase reader);
+            WorkingSpacesModel model = new WorkingSpacesModel(project);
+            model.CreateWorkingSpaceModelPart(null, folder);
+            List<WorkingSpaceProcessArgs.EProcessState> seen = new List<WorkingSpaceProcessArgs.EProcessState>();
+            model.DispatchWorkingSpaceProcess += a => { lock (seen) { seen.Add(a.State); } };
+            states = seen;
+            return model;
+        }
+
         [Fact]
         public void WorkingSpacesAreCreatedAppliedShownAndDeleted()
         {
-            string folder = TestModels.TwoPartFolder();
-            Project project = TestModels.ReadFolder(folder, out CpiXmlReaderBase reader);
+            WorkingSpacesModel model = NewModel(out Project project, out List<WorkingSpaceProcessArgs.EProcessState> states);
             GuiModel<string, CpiObject, GuiElementObject> gui = project.GuiModelCpiObject;
-            WorkingSpacesModel model = new WorkingSpacesModel(project);
-            model.CreateWorkingSpaceModelPart(null, folder);
-            List<WorkingSpaceProcessArgs.EProcessState> states = new List<WorkingSpaceProcessArgs.EProcessState>();
-            model.DispatchWorkingSpaceProcess += a => { lock (states) { states.Add(a.State); } };
             model.WorkingSpaceDefinition.Top = 1;
 
             gui.Select(gui.FindGuiElement("wall-1"));
@@ -91,7 +100,8 @@ namespace QuariNex.Components.Model.Tests
             Object3D ws = model.CoreWorkingSpaceObjects.Single();
             Assert.Same(ws, model.WsContainer.Objects3D.Single());
             Assert.True(gui.FindGuiElement(ws.ID).IsWorkingSpaceObject);
-            Assert.Equal(new double[] { 0, 10, 0, 10, 0, 11 }, Extent(ws));
+            // the working space is in m, its margins too: wall-1 is 0..10 cm
+            Assert.Equal(new double[] { 0, 0.1, 0, 0.1, 0, 1.1 }, Extent(ws));
 
             model.HideAllWs();
             Assert.False(gui.FindGuiElement(ws.ID).Visible);
@@ -100,7 +110,7 @@ namespace QuariNex.Components.Model.Tests
 
             model.WorkingSpaceDefinition.Top = 2;
             Run(model, () => model.ApplyWsProperties(new[] { ws }), states);
-            Assert.Equal(new double[] { 0, 10, 0, 10, 0, 12 }, Extent(ws));
+            Assert.Equal(new double[] { 0, 0.1, 0, 0.1, 0, 2.1 }, Extent(ws));
 
             Run(model, () => model.DeleteWorkingSpaces(new[] { ws }), states);
             Assert.Empty(model.CoreWorkingSpaceObjects);
@@ -109,14 +119,39 @@ namespace QuariNex.Components.Model.Tests
         }
 
         [Fact]
+        public void EveryMarginGrowsTheWorkingSpaceInMetres()
+        {
+            WorkingSpacesModel model = NewModel(out Project project, out List<WorkingSpaceProcessArgs.EProcessState> states);
+            WorkingSpace margins = model.WorkingSpaceDefinition;
+            margins.Right = 0.1;
+            margins.Left = 0.2;
+            margins.Back = 0.3;
+            margins.Front = 0.4;
+            margins.Top = 0.5;
+            margins.Bottom = 0.6;
+            Run(model, () => model.CreateWsFromGeometryObjects(new[] { (CpiObject)project.FindObject("slab-1") }), states);
+            // slab-1 is the cube 0..10, 0..10, 20..30 cm
+            Object3D ws = model.CoreWorkingSpaceObjects.Single();
+            Assert.Equal(new double[] { -0.2, 0.2, -0.4, 0.4, -0.4, 0.8 }, Extent(ws));
+
+            // the outline pushes the mesh out by Right, Back and Top on both sides
+            margins.Type = EWorkingSpaceType.OutLine;
+            Run(model, () => model.ApplyWsProperties(new[] { ws }), states);
+            Assert.Equal(new double[] { -0.1, 0.2, -0.3, 0.4, -0.3, 0.8 }, Extent(ws));
+        }
+
+        [Fact]
+        public void GenericObjectsGetNoWorkingSpaceAndStopNoRun()
+        {
+            WorkingSpacesModel model = NewModel(out Project project, out List<WorkingSpaceProcessArgs.EProcessState> states);
+            Run(model, () => model.CreateWsFromGeometryObjects(new[] { new GenericObject("gen-1", "Generic"), (CpiObject)project.FindObject("wall-1") }), states);
+            Assert.Equal("wall-1", model.CoreModelWorkingSpace.Values.Single().ParentID);
+        }
+
+        [Fact]
         public void WorkingSpacesAreWrittenAndReadBack()
         {
-            string folder = TestModels.TwoPartFolder();
-            Project project = TestModels.ReadFolder(folder, out CpiXmlReaderBase reader);
-            WorkingSpacesModel model = new WorkingSpacesModel(project);
-            model.CreateWorkingSpaceModelPart(null, folder);
-            List<WorkingSpaceProcessArgs.EProcessState> states = new List<WorkingSpaceProcessArgs.EProcessState>();
-            model.DispatchWorkingSpaceProcess += a => { lock (states) { states.Add(a.State); } };
+            WorkingSpacesModel model = NewModel(out Project project, out List<WorkingSpaceProcessArgs.EProcessState> states);
             model.WorkingSpaceDefinition.Type = EWorkingSpaceType.OutLine;
             model.WorkingSpaceDefinition.Top = 0.5;
             model.WorkingSpaceDefinition.RotationZ = 30;
@@ -124,7 +159,8 @@ namespace QuariNex.Components.Model.Tests
             string file = model.ModelPart.Context.CpiFileNameAndPath;
             project.WriteSingleCpiXml(new CpiXmlWriter(), model.ModelPart, file, false);
 
-            Project back = TestModels.ReadFolder(folder, out reader);
+            string folder = Path.GetDirectoryName(file);
+            Project back = TestModels.ReadFolder(folder, out CpiXmlReaderBase reader);
             WorkingSpacesModel backModel = new WorkingSpacesModel(back);
             backModel.SetUpCoreModels(back.CoreModelModelPart[file.ToLower()], false, folder);
             Assert.Equal(3, backModel.CoreModelWorkingSpace.Count);
