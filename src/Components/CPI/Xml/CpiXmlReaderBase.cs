@@ -639,14 +639,14 @@ namespace QuariNex.Components.CPI.Xml
             {
                 scale = QuariNex.Components.Util.Unit.Scale(QuariNex.Components.Util.Unit.ToUnit(from)) / QuariNex.Components.Util.Unit.Scale(QuariNex.Components.Util.Unit.ToUnit(to));
             }
+            // the translation is in the base unit (cm), the scaled points in the object's unit
+            double toCm = _rotation != null && _translation != null ? QuariNex.Components.Util.Unit.Scale(QuariNex.Components.Util.Unit.ToUnit(to)) : 1.0;
             List<IVertex> vertices = new List<IVertex>();
             foreach (XElement v in g.Elements("v"))
             {
                 double[] p = { Num(v, "x") * scale, Num(v, "y") * scale, Num(v, "z") * scale };
                 if (_rotation != null && _translation != null)
                 {
-                    // the translation is in the base unit (cm), the scaled point in the object's unit
-                    double toCm = QuariNex.Components.Util.Unit.Scale(QuariNex.Components.Util.Unit.ToUnit(to));
                     double[] q = new double[3];
                     for (int i = 0; i < 3; i++)
                     {
