@@ -343,9 +343,10 @@ namespace QuariNex.Components.Model.WorkingSpaces
                 return;
             }
 
-            // The parent's box (a composite's is in the base unit) is taken into the working space
-            // object's unit, in which the margins are given.
-            double scale = Util.Unit.Scale(obj3D != null ? obj3D.Unit : CPI.Core.BaseUnit) / Util.Unit.Scale(_wsObject.Unit);
+            // The parent's box (a composite's is built from its parts' vertices, so it is in their
+            // unit) is taken into the working space object's unit, in which the margins are given.
+            EUnit parentUnit = obj3D != null ? obj3D.Unit : ((Geometry3D.Container)_wsParent).GetChildren(typeof(Object3D)).Cast<Object3D>().First(o => o.VerticesCount > 0).Unit;
+            double scale = Util.Unit.Scale(parentUnit) / Util.Unit.Scale(_wsObject.Unit);
             optOBB.OriginAsVector.CopyFrom(optOBB.OriginAsVector * scale);
             for (int i = 0; i < 3; i++)
             {
@@ -369,9 +370,10 @@ namespace QuariNex.Components.Model.WorkingSpaces
             optOBB.OriginAsVector.MoveBy(center.X, center.Y, center.Z);
 
             // place an object in 3D space due to the type
-            if (Type == EWorkingSpaceType.BBox)
+            if (Type == EWorkingSpaceType.BBox || obj3D == null)
             {
-                // for type BBox the object will be created due to the shape of optOBB
+                // for type BBox, and for a composite, which has no mesh of its own, the object will
+                // be created due to the shape of optOBB
                 CreateObjectFromOptOBB(optOBB);
             }
             else

@@ -345,18 +345,18 @@ namespace QuariNex.Components.Model.Tests
             return cube;
         }
 
-        /// <summary>The object's bounding box in cm, rounded.</summary>
+        /// <summary>The object's bounding box in cm (as it is for an object with no unit), rounded.</summary>
         private static IEnumerable<double> BoxInCm(Object3D obj)
         {
             BoundingBox bb = obj.UpdateBoundingBox();
-            return new[] { bb.minX, bb.minY, bb.minZ, bb.maxX, bb.maxY, bb.maxZ }.Select(d => Math.Round(d * Util.Unit.Scale(obj.Unit), 6));
+            return new[] { bb.minX, bb.minY, bb.minZ, bb.maxX, bb.maxY, bb.maxZ }.Select(d => Math.Round(d * (obj.Unit == Util.EUnit.unknown ? 1 : Util.Unit.Scale(obj.Unit)), 6));
         }
 
         [Fact]
         public void ReadingAppliesTheRootContainerTransformation()
         {
             string folder = TestModels.NewFolder();
-            CpiObjects part = TestModels.Part("walls", new DateTime(2024, 1, 1), TestModels.Cube("wall-1", 0, 0, 0, 10), CubeIn("wall-m", Util.EUnit.m, 0.1), CubeIn("wall-mm", Util.EUnit.mm, 100));
+            CpiObjects part = TestModels.Part("walls", new DateTime(2024, 1, 1), TestModels.Cube("wall-1", 0, 0, 0, 10), CubeIn("wall-m", Util.EUnit.m, 0.1), CubeIn("wall-mm", Util.EUnit.mm, 100), CubeIn("wall-none", Util.EUnit.unknown, 10));
             RootContainer root = part.ObjectSection.RootContainers.Cast<RootContainer>().Single();
             root.MatrixRotation = new double[,] { { 0, -1, 0 }, { 1, 0, 0 }, { 0, 0, 1 } };
             root.Translation = new double[] { 100, 0, 0 };
@@ -368,8 +368,8 @@ namespace QuariNex.Components.Model.Tests
                 project.DoRootContainerTransformation = transform;
                 project.ReadProjectFromXml(folder, null, new CpiXmlReader(new CpiModelFactory()));
                 project.SetUpCoreModels(folder);
-                // the translation is in the base unit, whatever unit each geometry is in
-                foreach (string id in new[] { "wall-1", "wall-m", "wall-mm" })
+                // the translation is in the base unit, whatever unit each geometry is in; with no unit both are taken as they are
+                foreach (string id in new[] { "wall-1", "wall-m", "wall-mm", "wall-none" })
                 {
                     Object3D wall = (Object3D)project.CoreModelCpiObject.FindObject(id);
                     Assert.Equal(transform ? new[] { 90.0, 0, 0, 100, 10, 10 } : new[] { 0.0, 0, 0, 10, 10, 10 }, BoxInCm(wall));

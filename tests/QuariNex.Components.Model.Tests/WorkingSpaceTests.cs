@@ -22,7 +22,7 @@ namespace QuariNex.Components.Model.Tests
                 .Select(d => Math.Round(d, 6)).ToArray();
         }
 
-        private static WorkingSpace Around(Object3D parent, EWorkingSpaceType type)
+        private static WorkingSpace Around(CpiObject parent, EWorkingSpaceType type)
         {
             WorkingSpace ws = new WorkingSpace { Parent = parent, Type = type, Right = 1, Left = 2, Back = 3, Front = 4, Top = 5, Bottom = 6 };
             ws.WorkingSpaceObject = new Object3D("ws-1", "ws", Model.CPI.Core.BaseUnit);
@@ -52,6 +52,24 @@ namespace QuariNex.Components.Model.Tests
             WorkingSpace orphan = new WorkingSpace { WorkingSpaceObject = new Object3D("ws-2", "ws", Model.CPI.Core.BaseUnit) };
             orphan.UpdateWorkingSpaceObject();
             Assert.Empty(orphan.WorkingSpaceObject.Vertices);
+        }
+
+        [Fact]
+        public void CompositeGetsABoxInItsPartsUnitForEitherType()
+        {
+            // composite col-1 holds two cubes in m: together x 20..21, y 0..1, z 0..3 m
+            Geometry3D.Container col = new Geometry3D.Container("col-1", "Column", Util.EUnit.m) { IsComposite = true };
+            foreach (double z in new[] { 0.0, 2 })
+            {
+                Object3D part = new Object3D("col-1-" + z, "part", Util.EUnit.m);
+                part.CopyGeometryFrom(TestModels.Cube("c", 20, 0, z, 1));
+                col.AddObject3D(part);
+            }
+            // a composite has no mesh of its own, so its box stands for its outline; the margins are in cm
+            foreach (EWorkingSpaceType type in new[] { EWorkingSpaceType.BBox, EWorkingSpaceType.OutLine })
+            {
+                Assert.Equal(new double[] { 1998, 2101, -4, 103, -6, 305 }, Extent(Around(col, type).WorkingSpaceObject));
+            }
         }
 
         private static void Run(WorkingSpacesModel model, Action start, List<WorkingSpaceProcessArgs.EProcessState> states)

@@ -639,8 +639,10 @@ namespace QuariNex.Components.CPI.Xml
             {
                 scale = QuariNex.Components.Util.Unit.Scale(QuariNex.Components.Util.Unit.ToUnit(from)) / QuariNex.Components.Util.Unit.Scale(QuariNex.Components.Util.Unit.ToUnit(to));
             }
-            // the translation is in the base unit (cm), the scaled points in the object's unit
-            double toCm = _rotation != null && _translation != null ? QuariNex.Components.Util.Unit.Scale(QuariNex.Components.Util.Unit.ToUnit(to)) : 1.0;
+            // the translation is in the base unit (cm), the scaled points in the object's unit; with no
+            // unit to convert, both are taken as they are
+            QuariNex.Components.Util.EUnit toUnit = QuariNex.Components.Util.Unit.ToUnit(to);
+            double toCm = _rotation != null && _translation != null && toUnit != QuariNex.Components.Util.EUnit.unknown ? QuariNex.Components.Util.Unit.Scale(toUnit) : 1.0;
             List<IVertex> vertices = new List<IVertex>();
             foreach (XElement v in g.Elements("v"))
             {
