@@ -152,8 +152,8 @@ public class CpiIndexedSerializer : ICpiIndexedSerializer
   public void FinishWritingIndexedCpi(string cpixmlFile)
   {
     // Stores the serializer's final FileIndex back under the same key; SetFileIndex ignores keys
-    // that are not registered.
-    SetFileIndex(cpixmlFile, IdxSerializer.FileIdx);
+    // that are not registered, and a serializer dropped after a failed entry stores nothing.
+    SetFileIndex(cpixmlFile, IdxSerializer?.FileIdx);
   }
 
   private FileIndex GetFileIndex(string fileName)
@@ -178,6 +178,9 @@ public class CpiIndexedSerializer : ICpiIndexedSerializer
 
   public void WriteToDataFile(ICpiObjectSection objectSection)
   {
+    // A serializer dropped after a failed entry writes nothing more.
+    if (IdxSerializer == null)
+      return;
     IdxSerializer.StartDataAccess();
     CpiXmlWriter cpiXmlWriter = new CpiXmlWriter();
     var geoObjects = objectSection.GetGeometryObjects();
@@ -216,10 +219,11 @@ public class CpiIndexedSerializer : ICpiIndexedSerializer
           IdxSerializer.EndDataAccess();
           IdxSerializer = null;
           id = string.Empty;
+          break;
         }
       }
     }
-    IdxSerializer.EndDataAccess();
+    IdxSerializer?.EndDataAccess();
   }
 
 
@@ -229,6 +233,8 @@ public class CpiIndexedSerializer : ICpiIndexedSerializer
   /// </summary>
   public void WriteToDataFile(ICpiPropertySection propertySection)
   {
+    if (IdxSerializer == null)
+      return;
     IdxSerializer.StartDataAccess();
     MemoryStream ms = null;
     XmlTextWriter xmlWriter = null;
@@ -284,7 +290,7 @@ public class CpiIndexedSerializer : ICpiIndexedSerializer
         }
       }
     }
-    IdxSerializer.EndDataAccess();
+    IdxSerializer?.EndDataAccess();
   }
 
 

@@ -278,6 +278,30 @@ namespace QuariNex.Components.Model.Tests
         }
 
         [Fact]
+        public void IndexingStopsWithoutFailingWhenAnEntryCannotBeWritten()
+        {
+            // the data file is a device that is always full; entries over the stream's buffer fail at once
+            string name = "full-" + Guid.NewGuid().ToString("N");
+            string dataFile = Path.Combine(Path.GetTempPath(), name + ".icpi");
+            File.CreateSymbolicLink(dataFile, "/dev/full");
+            Object3D big = TestModels.Cube("big", 0, 0, 0, 10);
+            for (int i = 0; i < 200; i++)
+            {
+                big.Add(new Triangle(new Vertex(i, 0, 0), new Vertex(i, 1, 0), new Vertex(i, 0, 1)));
+            }
+            CpiObjects part = TestModels.Part("big", new DateTime(2024, 1, 1), big);
+            part.ObjectSection.PropertySection.AddProperty(new Property("big", "Note", "xs:string", new string('n', 5000)));
+            CpiIndexedSerializer serializer = new CpiIndexedSerializer { TemporaryUse = false };
+
+            serializer.CreateIndexedCpiModel(part, name + ".cpixml");
+            serializer.RemoveFile(name + ".cpixml");
+            serializer.Filter.IncludeSection(typeof(ICpiObjectDataSection));
+            serializer.CreateIndexedCpiModel(part, name + ".cpixml");
+            Assert.False(serializer.ReadCpiGeometry(new Object3D("big", "big", QuariNex.Components.Model.CPI.Core.BaseUnit), name + ".cpixml", NewReader()));
+            File.Delete(dataFile);
+        }
+
+        [Fact]
         public void LegacyWarningPropertiesAreUpgradedOnReading()
         {
             string folder = TestModels.NewFolder();
