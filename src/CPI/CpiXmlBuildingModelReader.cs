@@ -300,10 +300,10 @@ namespace QuariNex.Components.Model.CPI
         {
             ObjectSet objSet=null;
             // The first set holding geometry is reused, so a new object joins existing geometry
-            // rather than creating a second set. The loop casts every set to ObjectSet, so a set
-            // of another type would throw here.
-            foreach(ObjectSet set in bsItem.BsSets)
+            // rather than creating a second set. Sets of another type are passed over.
+            foreach(ISet bsSet in bsItem.BsSets)
             {
+                ObjectSet set=bsSet as ObjectSet;
                 if(set != null)
                 {
                     if(set.ContentType == "object3D" ||
@@ -457,6 +457,7 @@ namespace QuariNex.Components.Model.CPI
                                     _theBsRootItem=new BsItem(QuariNex.Components.Util.Common.CreateID(), string.Empty);
                                 }
                                 _theBsRootItem.AddChild(bsChildItem);
+                                added=true;
                                 // The single root is added to the section at most once, however
                                 // many containers feed it.
                                 if(bsSection != null && !bsSection.BsItems.Contains(_theBsRootItem))
@@ -584,9 +585,11 @@ namespace QuariNex.Components.Model.CPI
                 {
                     foreach(var item in _bsRootItems)
                     {
-                        // Add throws if a root item from an earlier call is still in the list and
-                        // already registered.
-                        CpiProject.CoreModelBuildingModel.Add(item.ID, item);
+                        // Root items from an earlier call may already be registered.
+                        if(!CpiProject.CoreModelBuildingModel.ContainsKey(item.ID))
+                        {
+                            CpiProject.CoreModelBuildingModel.Add(item.ID, item);
+                        }
                     }
                 }
                 return true;
@@ -831,25 +834,26 @@ namespace QuariNex.Components.Model.CPI
             }
             ICpiSetSection setSection=null;
             ICpiBsSection bsSection=null;
-            // The section variables are set only when a new part is created. When one already
-            // exists, both stay null, so insertion does not register sets in it and appending does
-            // not add root items to it.
+            // The sections of the building-structure part, an existing or a new one, take the
+            // new sets and root items, so that they are written with it.
             if(bsStructureModelPart == null && CpiProject.WritingBuildingStructureEnabled)
             {
                 // try to get path to buildingstructure.cpixml
                 string directoryName=Path.GetDirectoryName(modelPart.Context.CpiFileNameAndPath);
                 bsStructureModelPart=CreateBsModelPart(directoryName);
-                if(bsStructureModelPart != null)
-                {
-                    setSection=bsStructureModelPart.BsSection.SetSection;
-                    bsSection=bsStructureModelPart.BsSection;
-                }
+            }
+            if(bsStructureModelPart != null)
+            {
+                setSection=bsStructureModelPart.BsSection.SetSection;
+                bsSection=bsStructureModelPart.BsSection;
             }
             // Placement into an existing item is tried first. Only when no item owns the parent is
-            // a new top-level branch appended.
+            // a new top-level branch appended, after the items already in the structure are taken
+            // in, so that only what they do not hold is appended.
             bool added=InsertIntoBuildingModel(modelPart, obj, setSection);
             if(!added)
             {
+                BuildBuildingStructure(bsStructureModelPart);
                 added=AppendToBuildingModel(modelPart, bsSection);
             }
             return added;

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using QuariNex.Components.CPI;
 using QuariNex.Components.CPI.Xml;
@@ -42,22 +43,54 @@ namespace QuariNex.Components.Model.Tests
             Assert.Equal(new[] { "wall-1", "wall-2" }, walls.GetAllGeometryObjectsBelow(project.GuiModelCpiObject).Select(g => g.Element.ID).OrderBy(id => id));
         }
 
-        [Fact]
-        public void AppendModeGivesEachRootContainerItsOwnItem()
+        private static Project ReadInAppendMode(string folder)
         {
             Project project = new Project("tests");
             project.UseMergedModel = true;
             project.UpdateBuildingModel = true;
             project.BuildingStructureUpdateMode = Project.EBuildingStructureUpdateMode.Append;
-            string folder = TestModels.TwoPartFolder();
             project.ReadProjectFromXml(folder, null, new CpiXmlReader(new CpiModelFactory()));
             project.SetUpCoreModels(folder);
+            return project;
+        }
+
+        [Fact]
+        public void AppendModeGivesEachRootContainerItsOwnItem()
+        {
+            string folder = TestModels.TwoPartFolder();
+            TestModels.Write(TestModels.Part("empty", new DateTime(2024, 3, 1)), folder, "empty.cpixml");
+            Project project = ReadInAppendMode(folder);
 
             BsItem root = project.CoreModelBuildingModel.Values.Single(i => i.Name == "Root walls");
             BsItem child = (BsItem)root.Children.Single();
             Assert.Equal("c-walls", child.ContainerID);
             Assert.Equal(new[] { "wall-1", "wall-2" }, Ids(child));
             Assert.Contains(project.CoreModelBuildingModel.Values, i => i.Name == "Root slabs");
+
+            // an object in a container that has no item yet gets a new root item, written with the
+            // structure; the others stay single
+            Container empty = (Container)project.FindObject("c-empty");
+            project.AddCpiObject(TestModels.Cube("new-1", 100, 0, 0, 10), empty, empty);
+            BsItem annex = project.CoreModelBuildingModel.Values.Single(i => i.Name == "Root empty");
+            Assert.Equal(new[] { "new-1" }, Ids((BsItem)annex.Children.Single()));
+            Assert.Single(project.CoreModelBuildingModel.Values, i => i.Name == "Root walls");
+            annex.Name = "Annex";
+            string copy = TestModels.NewFolder();
+            project.WriteProjectToXML(copy);
+            Assert.Contains(ReadInAppendMode(copy).CoreModelBuildingModel.Values, i => i.Name == "Annex");
+        }
+
+        [Fact]
+        public void ObjectInAContainerWithoutItemGetsAnItem()
+        {
+            string folder = TestModels.TwoPartFolder();
+            TestModels.Write(TestModels.Part("empty", new DateTime(2024, 3, 1)), folder, "empty.cpixml");
+            Project project = TestModels.ReadFolder(folder, out CpiXmlReaderBase reader);
+            Container empty = (Container)project.FindObject("c-empty");
+            project.AddCpiObject(TestModels.Cube("new-1", 100, 0, 0, 10), empty, empty);
+
+            Assert.Equal(new[] { "new-1" }, Ids(Item(project, "c-empty")));
+            Assert.Equal(new[] { "wall-1", "wall-2" }, Ids(Item(project, "c-walls")));
         }
 
         [Fact]
@@ -74,6 +107,12 @@ namespace QuariNex.Components.Model.Tests
             project.RemoveCpiObject(slab, slab.Parent, slabs);
             Assert.Empty(Item(project, "c-slabs").ObjectList);
             Assert.Empty(Item(project, "c-slabs").BsSets);
+
+            // a set of another kind in the item is passed over
+            Item(project, "c-slabs").AddBsSet(new SmartSet("smart-1", "Smart"));
+            Container slabsContainer = (Container)project.FindObject("c-slabs");
+            project.AddCpiObject(TestModels.Cube("slab-2", 0, 0, 40, 10), slabsContainer, slabsContainer);
+            Assert.Equal(new[] { "slab-2" }, Ids(Item(project, "c-slabs")));
 
             // without UpdateBuildingModel the structure is left alone
             project.UpdateBuildingModel = false;
