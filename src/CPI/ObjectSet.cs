@@ -104,11 +104,11 @@ namespace QuariNex.Components.Model.CPI
         }
 
         /// <summary>
-        /// The ID is recorded as unresolved even if an element with that ID is already loaded.
+        /// An ID whose element is already loaded stays a loaded member only.
         /// </summary>
         public void AddElementID(string id)
         {
-            if (!_unresolvedIDs.Contains(id))
+            if (!_unresolvedIDs.Contains(id) && !_elements.ContainsKey(id))
                 this._unresolvedIDs.Add(id);
             
         }
@@ -167,7 +167,7 @@ namespace QuariNex.Components.Model.CPI
 
         /// <summary>
         /// Matches are collected first and removed after the loop, since a HashSet cannot change
-        /// while enumerated. Add throws if the ID is already loaded.
+        /// while enumerated. An unresolved ID is never loaded as well, so Add meets no key twice.
         /// </summary>
         public void ResolveReferences<TV>(IDictionary<string, TV> dict) where TV : ICpiObject
         {

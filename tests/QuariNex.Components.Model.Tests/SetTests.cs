@@ -71,6 +71,11 @@ namespace QuariNex.Components.Model.Tests
             Assert.Same(project.FindObject("slab-1"), byId.FindElement("slab-1"));
             Assert.Equal(new[] { "missing" }, byId.UnresolvedElementIDs);
 
+            // an ID already loaded stays a single member
+            byId.AddElementID("slab-1");
+            project.ResolveReferencesInSets(section);
+            Assert.Equal(new[] { "slab-1", "missing" }, byId.ElementIDs);
+
             // reset: loaded elements are looked up again
             set.AddElement(TestModels.Cube("wall-1", 0, 0, 0, 1));
             project.ResolveReferencesInSets(section, true);
