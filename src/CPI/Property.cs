@@ -136,7 +136,7 @@ namespace QuariNex.Components.Model.CPI
 			this.ObjID = objID;
 			if (datatype == "xs:string")
 			{
-				value = GetValidXmlStringValue(value as string);
+				value = GetValidXmlStringValue(value?.ToString());
 			}
 			Properties = GetCpiPropertyInstance(name, datatype, value, null);
 		}
@@ -154,7 +154,7 @@ namespace QuariNex.Components.Model.CPI
 			this.ObjID = objID;
 			if (datatype == "xs:string")
 			{
-				value = GetValidXmlStringValue(value as string);
+				value = GetValidXmlStringValue(value?.ToString());
 			}
 			Properties = GetCpiPropertyInstance(name, datatype, value, unit);
 		}
@@ -193,7 +193,7 @@ namespace QuariNex.Components.Model.CPI
 					object valueValue = value.Value;
 					if (value.DataType == "xs:string")
 					{
-						valueValue = GetValidXmlStringValue(value.Value as string);
+						valueValue = GetValidXmlStringValue(value.Value?.ToString());
 					}
 
 					_properties = GetCpiPropertyInstance(value.Name, value.DataType, valueValue, value.Unit);
@@ -210,13 +210,12 @@ namespace QuariNex.Components.Model.CPI
 		/// <param name="value">Value of this property</param>
 		public void Modify(string name, string datatype, object value)
 		{
-			// Keeps the current unit, which reads Properties and so throws on a property never
-			// initialized; for xs:string, ToString throws on a null value.
+			// Keeps the current unit; a property never initialized has none.
 			if (datatype == "xs:string")
 			{
-				value = GetValidXmlStringValue(value.ToString());
+				value = GetValidXmlStringValue(value?.ToString());
 			}
-			 Properties = GetCpiPropertyInstance(name, datatype, value, this.Unit);
+			 Properties = GetCpiPropertyInstance(name, datatype, value, _properties?.Unit);
 		}
 
 
@@ -237,7 +236,7 @@ namespace QuariNex.Components.Model.CPI
 			}
 			if (datatype == "xs:string")
 			{
-				value = GetValidXmlStringValue(value.ToString());
+				value = GetValidXmlStringValue(value?.ToString());
 			}
 			 Properties = GetCpiPropertyInstance(name, datatype, value, unit);
 		}
@@ -270,10 +269,12 @@ namespace QuariNex.Components.Model.CPI
 		/// <summary>
 		/// Drops characters outside the XML 1.0 Char range (tab, LF, CR, 0x20–0xD7FF,
 		/// 0xE000–0xFFFD); surrogate halves are dropped, so characters above U+FFFF are removed
-		/// too. A null argument throws.
+		/// too. A null argument gives null.
 		/// </summary>
 		public static string GetValidXmlStringValue(String value)
 		{
+			if (value == null)
+				return null;
 			StringBuilder ret = new StringBuilder(value.Length);
 			foreach (char c in value)
 			{

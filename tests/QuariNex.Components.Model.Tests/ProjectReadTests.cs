@@ -238,6 +238,13 @@ namespace QuariNex.Components.Model.Tests
             project.RemovePropertiesByName("Fire", modelPart.ObjectSection.PropertySection);
             Assert.Null(project.FindProperty(wall, "Fire", Project.PropertyInheritance.ContainerLevel));
 
+            // a text property takes no value or a number as text; one made empty is set by Modify
+            Assert.Null(new Property("wall-1", "Note", "xs:string", null).Value);
+            Assert.Equal("5", new Property("wall-1", "Note", "xs:string", 5, "m").Value);
+            Property made = (Property)Property.CreateInstance();
+            made.Modify("Load", "xs:double", 2.5);
+            Assert.Equal(2.5, made.Value);
+
             // without a merged model nothing is found
             project.UseMergedModel = false;
             Assert.Empty(project.FindProperties(wall, Project.PropertyInheritance.ContainerLevel));
