@@ -93,8 +93,13 @@ namespace QuariNex.Components.Model
 				// claimant's open fails and lands in a catch below.
 				_cpiStatusLockFileStream = new FileStream(cpiStatusLockFileName, FileMode.Create, FileAccess.Write, FileShare.None);
 
-				// The status file is written only once the lock is held.
+				// The status file is written only once the lock is held; a claim that cannot write
+				// it lets the lock go again.
 				ret = UpdateStatusFile(action);
+				if (ret != ErrorNo.claimed)
+				{
+					Release();
+				}
 			}
 			catch (UnauthorizedAccessException ex)
 			{
@@ -133,7 +138,7 @@ namespace QuariNex.Components.Model
 				_cpiStatusPCName = Environment.MachineName;
 
 				string cpiStatusInfoFileName = Path.Combine(_cpiStatusFileFolder, CPIStatusInfoFileName);
-				FileStream fs;
+				FileStream fs = null;
 				StreamWriter swf;
 
 				try
@@ -156,6 +161,10 @@ namespace QuariNex.Components.Model
 					// Write to Log how to read logged message string
 					Debug.WriteLine("CPIStatusFile.Exception1:\n" + ex.Message);
 					ret = ErrorNo.noAccess;
+					if (fs != null)
+					{
+						fs.Dispose();
+					}
 				}
 			}
 			catch (Exception ex)

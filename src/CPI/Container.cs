@@ -138,8 +138,8 @@ namespace QuariNex.Components.Model.CPI
         }
 
         /// <summary>
-        /// Parent is cleared even when the container was not in this list, so calling this with a
-        /// container owned elsewhere detaches it from that owner too.
+        /// Parent is cleared when it is this container, even when the container was not in this
+        /// list; a container owned elsewhere keeps its owner.
         /// </summary>
         public void RemoveContainer(IContainer c)
         {
@@ -148,7 +148,7 @@ namespace QuariNex.Components.Model.CPI
                 _containers.Remove(c);
                 c.Parent = null;
             }
-            if (c.Parent != null)
+            if (c.Parent == this)
             {
                 c.Parent = null;
             }

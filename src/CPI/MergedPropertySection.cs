@@ -137,9 +137,9 @@ namespace QuariNex.Components.Model.CPI
 			foreach (var k1 in _cpiPropertyDict.FirstKeys)
 			{
 				IProperty property = _cpiPropertyDict[k1, propertyName];
-                // Values are compared by their string forms, so 1 and "1" match; a null value or
-                // null propertyValue throws.
-                if (property != null && property.Value.ToString() == propertyValue.ToString())
+                // Values are compared by their string forms, so 1 and "1" match, and null matches
+                // null.
+                if (property != null && property.Value?.ToString() == propertyValue?.ToString())
                     properties.Add(property);
             }
             
@@ -194,7 +194,7 @@ namespace QuariNex.Components.Model.CPI
         public void ShiftTo(ICpiPropertySection destSection)
         {
             // A plain CpiPropertySection is cleared and receives each property, then is flagged
-            // unsorted so it sorts again.
+            // unsorted so it sorts again; this section is left empty, as for a merged destination.
             CpiPropertySection cpiPropSection = destSection as CpiPropertySection;
             if (cpiPropSection != null)
             {
@@ -210,6 +210,7 @@ namespace QuariNex.Components.Model.CPI
                 }
 
 				cpiPropSection.IsListSorted = false;
+				RemoveAllProperties();
 							}
 			else
 			{//try merged type

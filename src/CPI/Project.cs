@@ -888,8 +888,7 @@ namespace QuariNex.Components.Model.CPI
       ConfigureReader(cpiXmlReader);
 
       // KeepModelParts is forced on so the part is registered under its lower-cased path, which
-      // the indexer below needs. An exception during the read skips the restore, so the flag stays
-      // true.
+      // the indexer below needs, and restored even when the read throws.
       bool keepModelpartSave = KeepModelParts;
       KeepModelParts = true; // set to true to ensure that the modelpart is regstered unter its pathname
 
@@ -897,9 +896,14 @@ namespace QuariNex.Components.Model.CPI
       InitProgressNotification(1, ref processArgs);
       IncreaseProgress(cpiXmlFile, ref processArgs);
 
-      ReadCpiXmlFile(cpiXmlReader, cpiXmlFile, null);
-
-      KeepModelParts = keepModelpartSave; // reset old settings
+      try
+      {
+        ReadCpiXmlFile(cpiXmlReader, cpiXmlFile, null);
+      }
+      finally
+      {
+        KeepModelParts = keepModelpartSave; // reset old settings
+      }
 
       // The indexer is used on the lower-cased path. If the read failed or returned null, nothing
       // was registered under that key.

@@ -43,18 +43,18 @@ namespace QuariNex.Components.Model.CPI
 				{
 					// Null value and null or empty unit both become "", so they share one cache
 					// entry; for example name "L", type "xs:double", value 2.5 and no unit give
-					// the key "L|xs:double|2.5|".
+					// the key "L|xs:double|Double:2.5|".
 					string valueString = "";
 					if (value != null)
-						valueString = value.ToString();
+						valueString = value.GetType().Name + ":" + value.ToString();
 
 					string unit2 = "";
 					if (!string.IsNullOrEmpty(unit))
 						unit2 = unit;
 
-					// The key uses the value's ToString, so different value types that print alike
-					// and an unescaped "|" inside a part can map unequal inputs to one cached
-					// instance.
+					// The key uses the value's type and ToString, so values of different types that
+					// print alike get instances of their own; an unescaped "|" inside a part can still
+					// map unequal inputs to one cached instance.
 					var sb = new StringBuilder();
 					sb.Append(name);
 					sb.Append("|" + dataType);
