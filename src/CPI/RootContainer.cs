@@ -208,8 +208,12 @@ namespace QuariNex.Components.Model.CPI
           _containers.Remove(container);
         }
       }
-      // Parent is cleared even when the container was not held here.
-      c.Parent = null;
+      // Parent is cleared when it is this root container, even when the container was not held
+      // here; a container owned elsewhere keeps its owner.
+      if (c.Parent == this)
+      {
+        c.Parent = null;
+      }
     }
 
     [Obsolete("This method is obsolete; Use property ContainersCount instead!!", false)]
