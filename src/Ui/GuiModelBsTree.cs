@@ -234,8 +234,8 @@ namespace QuariNex.Components.Model.Ui
                 {
                     Model.BuildingStructure.BsItem bsItem = entry.Value;
                     UiBsItem guiBsItem;
-                    // Only the removed item itself leaves the maps; its descendants stay in
-                    // _mapBsItem and _mapComposite.
+                    // The removed item leaves the maps together with its descendants, so adding
+                    // it again can map them anew.
                     if (_mapBsItem.TryGetValue(bsItem, out guiBsItem))
                     {
                         _mapBsItem.Remove(bsItem);
@@ -245,6 +245,8 @@ namespace QuariNex.Components.Model.Ui
                             _mapComposite.Remove(bsItem.Container.ID);
                             guiBsItem.PropertyChanged -= OnPropertyChanged;
                         }
+
+                        RemoveChildren(guiBsItem);
                     }
                 }
             }
@@ -418,6 +420,27 @@ namespace QuariNex.Components.Model.Ui
                     bsItem.BsItemList.Add(guiChild);
                     CreateChildren(guiChild);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Recursively removes child objects of the gui tree from the maps
+        /// </summary>
+        /// <param name="bsItem">The parent item</param>
+        private void RemoveChildren(UiBsItem bsItem)
+        {
+            foreach (UiBsItem guiChild in bsItem.BsItemList)
+            {
+                Model.BuildingStructure.BsItem child = guiChild.Element;
+                _mapBsItem.Remove(child);
+
+                if (child.Container != null && child.Container.IsComposite)
+                {
+                    _mapComposite.Remove(child.Container.ID);
+                    guiChild.PropertyChanged -= OnPropertyChanged;
+                }
+
+                RemoveChildren(guiChild);
             }
         }
 

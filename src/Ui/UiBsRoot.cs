@@ -65,9 +65,12 @@ namespace QuariNex.Components.Model.Ui
 		public ObservableCollection<UiBsItem> BsItemList
 		{
 			get { return _bsItemRootList; }
-			// Assigning a new list raises no property change, so bound views keep showing the old
-			// collection.
-			set { _bsItemRootList = value; }
+			// Raised so that bound views switch to the new collection.
+			set
+			{
+				_bsItemRootList = value;
+				NotifyPropertyChanged(PROPERTY_BsItemList);
+			}
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using QuariNex.Components.CPI;
 using QuariNex.Components.CPI.Xml;
+using QuariNex.Components.Model.BuildingStructure;
 using QuariNex.Components.Model.CPI;
 using QuariNex.Components.Model.Geometry3D;
 using QuariNex.Components.Model.Ui;
@@ -94,6 +95,29 @@ namespace QuariNex.Components.Model.Tests
             GuiElementSet smart = new GuiElementSet(project.CreateSmartSet("object3D", null));
             smart.Rule = "Material = Steel";
             Assert.True(smart.IsSmartSet && smart.ElementListNeedsUpdate);
+        }
+
+        [Fact]
+        public void ARemovedTreeItemTakesItsChildrenAlongAndComesBack()
+        {
+            CoreModel<string, BsItem> core = new CoreModel<string, BsItem>();
+            BsItem storey = new BsItem("bs-1", "Storey");
+            BsItem room = new BsItem("bs-2", "Room");
+            storey.AddChild(room);
+            core.Add(storey.ID, storey);
+            GuiModelBsTree tree = new GuiModelBsTree(core, new GuiModel<string, CpiObject, GuiElementObject>(new CoreModel<string, CpiObject>()));
+            tree.GuiObjectList.Single().BsItemList.Single().Marked = true;
+
+            core.Remove(storey.ID);
+            Assert.Empty(tree.MarkedGuiElements);
+            core.Add(storey.ID, storey);
+            Assert.Equal(room, tree.GuiObjectList.Single().BsItemList.Single().Element);
+
+            // a view bound to the root hears of a new item list
+            List<string> changed = new List<string>();
+            tree.GuiTreeRoot.Single().PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            tree.GuiTreeRoot.Single().BsItemList = new System.Collections.ObjectModel.ObservableCollection<UiBsItem>();
+            Assert.Equal(new[] { UiBsRoot.PROPERTY_BsItemList }, changed);
         }
     }
 }
