@@ -35,8 +35,7 @@ namespace QuariNex.Components.Model.WorkingSpaces
         /// </summary>
         public WorkingSpace()
         {
-            // New working spaces default to BBox; CopyDefinition relies on this, since it does not
-            // copy Type.
+            // New working spaces default to BBox.
             Type = EWorkingSpaceType.BBox;
         }
 
@@ -183,10 +182,11 @@ namespace QuariNex.Components.Model.WorkingSpaces
         /// </returns>
         public WorkingSpace CopyDefinition()
         {
-            // Only the offsets and rotations are copied. Type, parent, IDs and the working space
-            // object are left out, so the copy keeps the default BBox type.
+            // Only the offsets, rotations and type are copied. Parent, IDs and the working space
+            // object are left out.
             WorkingSpace definitionCopy = new WorkingSpace
             {
+                Type = Type,
                 Right = Right,
                 Left = Left,
                 Top = Top,
@@ -516,13 +516,13 @@ namespace QuariNex.Components.Model.WorkingSpaces
                 double newCoordinateXAxis = 0.0;
 
                 // Only Right, Back and Top are used here, as a symmetric offset; Left, Front and
-                // Bottom have no effect on OutLine shapes. A cosine equal to Eps.CosAngle gives no
-                // offset on that axis.
+                // Bottom have no effect on OutLine shapes. A cosine within Eps.CosAngle of zero
+                // gives no offset on that axis.
                 if (cosinus > Eps.CosAngle)
                 {
                     newCoordinateXAxis = Right;
                 }
-                else if (cosinus < Eps.CosAngle)
+                else if (cosinus < -Eps.CosAngle)
                 {
                     newCoordinateXAxis = -Right;
                 }
@@ -535,7 +535,7 @@ namespace QuariNex.Components.Model.WorkingSpaces
                 {
                     newCoordinateYAxis = Back;
                 }
-                else if (cosinus < Eps.CosAngle)
+                else if (cosinus < -Eps.CosAngle)
                 {
                     newCoordinateYAxis = -Back;
                 }
@@ -548,7 +548,7 @@ namespace QuariNex.Components.Model.WorkingSpaces
                 {
                     newCoordinateZAxis = Top;
                 }
-                else if (cosinus < Eps.CosAngle)
+                else if (cosinus < -Eps.CosAngle)
                 {
                     newCoordinateZAxis = -Top;
                 }

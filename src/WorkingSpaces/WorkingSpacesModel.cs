@@ -221,7 +221,7 @@ namespace QuariNex.Components.Model.WorkingSpaces
             {
                 // update the merged model
                 var modelParts = new List<ICpiObjects>();
-                modelParts.Add(wsModelPart);
+                modelParts.Add(_wsModelPart);
                 CpiProject.MergeModelParts(modelParts);
             }
         }

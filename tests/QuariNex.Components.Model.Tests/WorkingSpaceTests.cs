@@ -42,6 +42,11 @@ namespace QuariNex.Components.Model.Tests
             WorkingSpace outline = Around(cube, EWorkingSpaceType.OutLine);
             Assert.Equal(new double[] { -1, 11, -3, 13, -5, 15 }, Extent(outline.WorkingSpaceObject));
             Assert.Equal(new double[] { 0, 10, 0, 10, 0, 10 }, Extent(cube));
+            // a vertex straight above the centre is pushed up only; a copy keeps the type
+            cube.Add(new Triangle(new Vertex(0, 0, 10), new Vertex(10, 0, 10), new Vertex(5, 5, 10)));
+            outline = Around(cube, EWorkingSpaceType.OutLine);
+            Assert.Contains(outline.WorkingSpaceObject.Vertices, v => new[] { v.X, v.Y, v.Z }.Select(d => Math.Round(d, 6)).SequenceEqual(new double[] { 5, 5, 15 }));
+            Assert.Equal(EWorkingSpaceType.OutLine, outline.CopyDefinition().Type);
 
             // a new definition is taken over except for its NaN values
             box.UpdateDefinition(new WorkingSpace { Right = 0, Left = double.NaN, Back = 0, Front = 0, Top = 0, Bottom = 0, Type = null }, true);
@@ -182,6 +187,10 @@ namespace QuariNex.Components.Model.Tests
             WorkingSpacesModel backModel = new WorkingSpacesModel(back);
             backModel.SetUpCoreModels(back.CoreModelModelPart[file.ToLower()], false, folder);
             Assert.Equal(3, backModel.CoreModelWorkingSpace.Count);
+            // with no part given, the model's own new part is merged
+            WorkingSpacesModel fresh = new WorkingSpacesModel(back);
+            fresh.SetUpCoreModels(null, true, TestModels.NewFolder());
+            Assert.Contains(back.MergedModel.ObjectSection.RootContainers, rc => rc.Containers.Any(c => c.ID == fresh.WsContainer.ID));
             foreach (WorkingSpace ws in model.CoreModelWorkingSpace.Values)
             {
                 WorkingSpace read = backModel.CoreModelWorkingSpace.FindObject(ws.WorkingSpaceObjectID);
