@@ -48,16 +48,19 @@ namespace QuariNex.Components.Model.UnitSection
 		}
 
     /// <summary>
-    /// Reads without taking the lock that AddConversionFactorToCache holds while writing.
+    /// Reads under the lock that AddConversionFactorToCache holds while writing.
     /// </summary>
     private static bool GetCachedConversionFactor(string sourceUnit, string destUnit, out UnitConversionValues existingfactor)
     {
       existingfactor = null;
       Dictionary<string, UnitConversionValues> item;
-      var bSource = _cachedConversionFactors.TryGetValue(sourceUnit, out item);
-      if (bSource && item.TryGetValue(destUnit, out existingfactor))
+      lock (_cachedConversionFactors)
       {
-        return true;     
+        var bSource = _cachedConversionFactors.TryGetValue(sourceUnit, out item);
+        if (bSource && item.TryGetValue(destUnit, out existingfactor))
+        {
+          return true;     
+        }
       }
       return false;
     }
@@ -210,13 +213,12 @@ namespace QuariNex.Components.Model.UnitSection
 			EUnitConversionResult result = CalcFactorFromSourceToDest(unitSection, sourceUnit, destUnit, ref factor, ref numerator, ref denominator);
 			if (result == EUnitConversionResult.Ok)
 			{
-				// The numerator and denominator are rounded with the destination unit's rules
-				// before they are formatted as "n/d".
-				double dblNumerator = UnitConversion.Round(numerator, destUnit.ToLower(), unitSection  );
-				double dblDenominator = UnitConversion.Round(denominator, destUnit.ToLower(), unitSection);
+				// The numerator and denominator are formatted as "n/d" with 15 significant digits,
+				// which drops the noise of the multiplied factors; the destination unit's digits
+				// are for values, and would round a small numerator to 0.
 				// Invariant culture keeps the decimal separator a dot whatever the current culture
 				// is.
-				strConversionFactor = string.Format("{0}/{1}", dblNumerator.ToString("G", CultureInfo.InvariantCulture), dblDenominator.ToString("G", CultureInfo.InvariantCulture));
+				strConversionFactor = string.Format("{0}/{1}", numerator.ToString("G15", CultureInfo.InvariantCulture), denominator.ToString("G15", CultureInfo.InvariantCulture));
 			}
 			return result;
 		}
@@ -517,8 +519,11 @@ namespace QuariNex.Components.Model.UnitSection
 			while(unit != null && !string.IsNullOrEmpty(unit.BaseUnit))
 			{
 				unit = unitSection.GetUnit(unit.BaseUnit);
-				// GetUnit may return null for a dangling BaseUnit, and that null is dereferenced
-				// here.
+				// A dangling BaseUnit ends the walk up; the searches below follow.
+				if (unit == null)
+				{
+					break;
+				}
 				if (!string.IsNullOrEmpty(unit.LinearBaseUnit))
 				{
 				  outUnit = unit.Name.ToLower();

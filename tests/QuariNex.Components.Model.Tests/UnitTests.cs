@@ -11,8 +11,9 @@ namespace QuariNex.Components.Model.Tests
     {
         /// <summary>
         /// The unit section of a part read from a file: m (linear base unit), cm and mm below it, ft
-        /// and yd in a second branch, m2 of another dimension and the time unit h. The units keep
-        /// their default round mode (Commercial) and digits (3) unless named otherwise.
+        /// and yd in a second branch, km with one digit above it, m2 of another dimension and the
+        /// time unit h. The units keep their default round mode (Commercial) and digits (3) unless
+        /// named otherwise.
         /// </summary>
         private static CpiUnitSection ReadUnits()
         {
@@ -23,6 +24,7 @@ namespace QuariNex.Components.Model.Tests
             units.AddUnit(new Unit { Name = "mm", Dim = 1, BaseUnit = "cm", ConvFactor = 0.1 });
             units.AddUnit(new Unit { Name = "ft", Dim = 1, BaseUnit = "m", ConvFactor = 0.3048 });
             units.AddUnit(new Unit { Name = "yd", Dim = 1, BaseUnit = "ft", ConvFactor = 3 });
+            units.AddUnit(new Unit { Name = "km", Dim = 1, BaseUnit = "m", ConvFactor = 1000, Digits = 1 });
             units.AddUnit(new Unit { Name = "m2", Dim = 2 });
             units.AddUnit(new Unit { Name = "h", Dim = (int)EDimension.TIME });
             units.AddUnit(new Unit { Name = "floor", Digits = 1, RoundMode = ERoundMode.FLOOR });
@@ -64,9 +66,11 @@ namespace QuariNex.Components.Model.Tests
             Assert.Equal(EUnitConversionResult.DifferentDimensions, UnitConversion.Convert2Unit(1.0, "m2", "m", units, out d));
             Assert.Equal(0, d);
 
-            // numerator and denominator are rounded with cm's default rules (Commercial, 3 digits)
+            // numerator and denominator are given whole, whatever the digits of the destination unit
             Assert.Equal(EUnitConversionResult.Ok, UnitConversion.GetConvFactorAsString("yd", "cm", units, out string text));
-            Assert.Equal("0.914/0.01", text);
+            Assert.Equal("0.9144/0.01", text);
+            UnitConversion.GetConvFactorAsString("cm", "km", units, out text);
+            Assert.Equal("0.01/1000", text);
         }
 
         [Fact]
