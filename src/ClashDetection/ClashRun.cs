@@ -9,7 +9,7 @@ namespace QuariNex.Components.Model.ClashDetection
 {
     /// <summary>
     /// Result of one clash-detection calculation: tolerance, stack and the clashes found, keyed by
-    /// concatenated element IDs.
+    /// the pair of element IDs.
     /// </summary>
     public class ClashRun : QuariNex.Components.Model.CPI.CpiObject, IClashRun
     {
@@ -18,7 +18,7 @@ namespace QuariNex.Components.Model.ClashDetection
         private string _createdBy;
         private EpsValue _epsValue = new EpsValue();
         private ClashStack _stack = new ClashStack();
-        private Dictionary<string, Clash> _clashes = new Dictionary<string, Clash>();
+        private Dictionary<(string, string), Clash> _clashes = new Dictionary<(string, string), Clash>();
        
         public ClashRun(string id, string name)
             : base(id, name)
@@ -51,9 +51,8 @@ namespace QuariNex.Components.Model.ClashDetection
 
         public void AddClash(IClash clash)
         {
-            // Key is IDLeft followed by IDRight with no separator, so "ab"+"c" and "a"+"bc"
-            // collide; Dictionary.Add throws on an existing key.
-            string key = clash.IDLeft + clash.IDRight;
+            // Key is the pair IDLeft, IDRight; Dictionary.Add throws on an existing key.
+            var key = (clash.IDLeft, clash.IDRight);
             _clashes.Add(key, clash as Clash);
         }
 
@@ -61,7 +60,7 @@ namespace QuariNex.Components.Model.ClashDetection
         {
             // Removal uses only the left-right order; a clash stored as right-left is not found
             // here, unlike GetClash.
-            string key = clash.IDLeft + clash.IDRight;
+            var key = (clash.IDLeft, clash.IDRight);
             _clashes.Remove(key);
         }
 
@@ -100,13 +99,13 @@ namespace QuariNex.Components.Model.ClashDetection
             Clash clash = null;
 
             // Tries both orders because a pair may have been stored either way round.
-            string key = idLeft + idRight;
+            var key = (idLeft, idRight);
             if (_clashes.TryGetValue(key, out clash))
             {
                 return clash;
             }
 
-            key = idRight + idLeft;
+            key = (idRight, idLeft);
             if (_clashes.TryGetValue(key, out clash))
             {
                 return clash;
