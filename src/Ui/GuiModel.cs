@@ -217,7 +217,11 @@ namespace QuariNex.Components.Model.Ui
                     _entryChanges.Reset = true;
 
                 // On reset all elements are rebuilt, so earlier GUI state such as selection and
-                // visibility is lost; old elements keep their handlers attached.
+                // visibility is lost; old elements are detached so they raise no notifications.
+                foreach (TUIElement uiItem in _objects)
+                {
+                    uiItem.PropertyChanged -= new PropertyChangedEventHandler(OnPropertyChanged);
+                }
                 _objects.Clear();
                 _map.Clear();
 

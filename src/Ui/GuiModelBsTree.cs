@@ -183,6 +183,11 @@ namespace QuariNex.Components.Model.Ui
 
             if (changes.Reset)
             {
+                // The old items, nested ones included, are detached before they are dropped.
+                foreach (UiBsItem item in _mapBsItem.Values)
+                {
+                    item.PropertyChanged -= OnPropertyChanged;
+                }
                 _mapBsItem.Clear();
                 _mapComposite.Clear();
 
@@ -382,8 +387,7 @@ namespace QuariNex.Components.Model.Ui
                 }
             }
 
-            // Directly marked objects are deduplicated; composite containers added by
-            // AddCompositeToList are not, so a container can appear more than once.
+            // Directly marked objects and composite containers are each added once.
             AddGeometryObjectsToList(markedGuiElementObjects, cpiObjList);
 
             foreach (UiBsItem item in markediUiBsItemes)
@@ -511,7 +515,11 @@ namespace QuariNex.Components.Model.Ui
             if (uiBsItem.IsComposite)
             {
                 // If the container is not a CpiObject, null is added to the list.
-                cpiObjList.Add(uiBsItem.Element.Container as CpiObject);
+                CpiObject container = uiBsItem.Element.Container as CpiObject;
+                if (!cpiObjList.Contains(container))
+                {
+                    cpiObjList.Add(container);
+                }
             }
             else
             {
