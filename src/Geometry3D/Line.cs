@@ -126,9 +126,9 @@ namespace QuariNex.Components.Model.Geometry3D
                 visited.Add(successor);
 
                 Line nextNonVisitedSuccessor = FindNonVisitedSuccessor(successor, graph, visited);
-                // A branch with no unvisited continuation stops the search over all remaining
-                // successors, not only this one.
-                if (nextNonVisitedSuccessor == null) { break; }
+                // A branch with no unvisited continuation is given up, and the next successor is
+                // tried.
+                if (nextNonVisitedSuccessor == null) { continue; }
                 else { visited.Add(nextNonVisitedSuccessor); }
 
                 // Extends the chain until its last line ends where its first line starts, i.e.

@@ -421,6 +421,12 @@ namespace QuariNex.Components.Model.Tests
             List<Face> compared = Object3D.CreateFacesByComparing(faces, new HashSet<Triangle>(copy.TriangleList));
             Assert.Equal(6, compared.Count);
             Assert.All(compared, f => Assert.Equal(2, f.TrianglesCount));
+
+            // at a fork, a successor that leads nowhere is passed over for the one closing the ring
+            Vertex a = new Vertex(0, 0, 0), b = new Vertex(10, 0, 0), d = new Vertex(10, 10, 0);
+            Line ab = new Line(a, b), bd = new Line(b, d);
+            List<Line> lines = new List<Line> { ab, new Line(b, new Vertex(20, 0, 0)), bd, new Line(d, a) };
+            Assert.Same(bd, Line.FindCorrectSuccessor(ab, Line.CalculateEdgeGraph(lines)));
         }
 
         [Fact]
