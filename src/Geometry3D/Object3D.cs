@@ -2195,9 +2195,9 @@ namespace QuariNex.Components.Model.Geometry3D
         {
             double value = 0;
 
-            // The denominator counts only top-level polygons, while the loop also walks face and
-            // solid polygons, so the ratio can exceed 1.
-            int totalObjectPolygons = Geometry.Polygons.Count;
+            // The denominator counts the same polygons the loop walks: top-level, face and solid
+            // ones.
+            int totalObjectPolygons = AllPolygons().Count;
             int totalParallelObjectAndObbPolygons = 0;
             double totalObjectTessellationTriangles = AllTriangles().Count;
             double totalObjectTessellationTrianglesFittingObb = 0;

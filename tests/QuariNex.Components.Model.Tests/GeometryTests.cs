@@ -494,6 +494,17 @@ namespace QuariNex.Components.Model.Tests
             pyramid.Add(Ring(0, 10, 0, 0, 0, 0, 10, 5, 5));
             pyramid.TessellatePolygons();
             Assert.Equal(-1, pyramid.IsCuboidLike(obb, 0.001, 0.01));
+            // the same box with its polygons in a face of a solid
+            Object3D faced = new Object3D("f", "f", CPI.Core.BaseUnit);
+            Face side = new Face(EFaceShape.Plane);
+            foreach (Polygon p in box.PolygonList)
+            {
+                side.Add(new Polygon(p, true));
+            }
+            Solid solid = new Solid();
+            solid.Add(side);
+            faced.Add(solid);
+            Assert.Equal(0, faced.IsCuboidLike(obb, 0.001, 0.01));
 
             box.UpdateOptOBB(0.001);
             box.UpdateOptOBBxy(0.001);
