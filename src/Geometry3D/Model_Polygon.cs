@@ -292,18 +292,20 @@ namespace QuariNex.Components.Model.Geometry3D
 			if (p.TextureCoords != null)
 			{
 				TextureCoords=new Dictionary<IVertex, TextureCoordinates>();
-				int pCnt = 0;
-				// Pairs the n-th texture entry with p's n-th vertex, so it relies on the
-				// dictionary enumerating in insertion order and holding no more entries than p has
-				// vertices.
-				foreach (TextureCoordinates c in p.TextureCoords.Values)
+				// Each of p's vertices that has texture coordinates passes them to this polygon's
+				// vertex at the same position, which is its copy (or p's vertex itself).
+				for (int pCnt = 0; pCnt < p.VertexCount; pCnt++)
 				{
+					TextureCoordinates c;
+					if (!p.TextureCoords.TryGetValue(p[pCnt], out c))
+					{
+						continue;
+					}
 					TextureCoordinates coords = new TextureCoordinates();
 					coords.U = c.U;
 					coords.V = c.V;
-					// Keys are p's vertices, not this polygon's, so after CopyFrom the keys do not
-					// match the copied vertices.
-					TextureCoords.Add(p[pCnt++], coords);
+					// A closed ring repeats its first vertex, so that key is set twice.
+					TextureCoords[this[pCnt]] = coords;
 				}
 			}
 		}

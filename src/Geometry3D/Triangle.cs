@@ -169,15 +169,19 @@ namespace QuariNex.Components.Model.Geometry3D
       if (tri.TextureCoords != null)
       {
         this.TextureCoords = new Dictionary<IVertex, TextureCoordinates>();
-        int i = 0;
-        // Texture coordinates are re-keyed by position onto the new vertices, in the source
-        // dictionary's enumeration order. More than three entries would fail on the index.
-        foreach (TextureCoordinates coord in tri.TextureCoords.Values)
+        // Texture coordinates are re-keyed by position: each source vertex's entry goes to the
+        // new vertex at its place.
+        for (int i = 0; i < 3; i++)
         {
+          TextureCoordinates coord;
+          if (!tri.TextureCoords.TryGetValue(tri[i], out coord))
+          {
+            continue;
+          }
           TextureCoordinates c = new TextureCoordinates();
           c.U = coord.U;
           c.V = coord.V;
-          this.TextureCoords.Add(this[i++], c);
+          this.TextureCoords.Add(this[i], c);
         }
       }
     }

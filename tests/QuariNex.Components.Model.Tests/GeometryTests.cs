@@ -316,6 +316,33 @@ namespace QuariNex.Components.Model.Tests
         }
 
         [Fact]
+        public void CopiesKeepTextureCoordinatesOnTheirVertices()
+        {
+            Polygon square = Ring(0, 0, 0, 10, 0, 0, 10, 10, 0, 0, 10, 0);
+            Triangle half = new Triangle(square[0], square[1], square[2]);
+            square.TextureCoords = new Dictionary<IVertex, TextureCoordinates>();
+            half.TextureCoords = new Dictionary<IVertex, TextureCoordinates>();
+            for (int i = 3; i >= 0; i--)
+            {
+                square.TextureCoords.Add(square[i], new TextureCoordinates { U = square[i].X, V = square[i].Y });
+                if (i < 3)
+                {
+                    half.TextureCoords.Add(square[i], new TextureCoordinates { U = square[i].X, V = square[i].Y });
+                }
+            }
+            Polygon copy = new Polygon(square, false);
+            Triangle halfCopy = new Triangle(half);
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.Equal(new[] { copy[i].X, copy[i].Y }, new[] { copy.TextureCoords[copy[i]].U, copy.TextureCoords[copy[i]].V });
+                if (i < 3)
+                {
+                    Assert.Equal(new[] { halfCopy[i].X, halfCopy[i].Y }, new[] { halfCopy.TextureCoords[halfCopy[i]].U, halfCopy.TextureCoords[halfCopy[i]].V });
+                }
+            }
+        }
+
+        [Fact]
         public void TransformAndNormalizeMoveEveryVertex()
         {
             Object3D cube = TestModels.Cube("c", 0, 0, 0, 10);
