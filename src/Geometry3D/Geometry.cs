@@ -134,15 +134,15 @@ namespace QuariNex.Components.Model.Geometry3D
 		// Calling this makes sense only if the _vertices container has been created new after a call to ClearVertices()
 		public void ReAssignParent(Object3D parent)
 		{
-			foreach (Triangle t in _triangles)
+			foreach (Triangle t in Triangles)
 			{
 				t.Object3D = parent;
 			}
-			foreach (Polygon poly in _polygons)
+			foreach (Polygon poly in Polygons)
 			{
 				poly.Object3D = parent;
 			}
-			foreach (Face face in _faces)
+			foreach (Face face in Faces)
 			{
 				foreach (Polygon poly in face.PolygonList)
 				{
@@ -155,7 +155,7 @@ namespace QuariNex.Components.Model.Geometry3D
 				face.Object3D = parent;
 			}
 
-			foreach (Solid solid in _solids)
+			foreach (Solid solid in Solids)
 			{
 				foreach (Face face in solid.FaceList)
 				{

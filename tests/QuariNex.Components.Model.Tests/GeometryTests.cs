@@ -122,6 +122,13 @@ namespace QuariNex.Components.Model.Tests
             clash.RemoveVertex(new Vertex(1, 0, 0));
             Assert.Equal(2, clash.VerticesCount);
             Assert.Null(clash.FindVertex(1, 0, 0));
+
+            // a geometry whose other lists were never used hands its triangles to a new owner
+            Geometry geometry = new Geometry(CPI.Core.BaseUnit, 0.001, 3);
+            Triangle lone = new Triangle(new Vertex(0, 0, 0), new Vertex(1, 0, 0), new Vertex(0, 1, 0));
+            geometry.Triangles.Add(lone);
+            geometry.ReAssignParent(copy);
+            Assert.Same(copy, lone.Object3D);
         }
 
         [Fact]
