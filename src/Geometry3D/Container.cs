@@ -320,11 +320,12 @@ namespace QuariNex.Components.Model.Geometry3D
         /// </summary>
         public void ClearBoundingBox()
         {
-            foreach (Container cont in Containers)
+            foreach (var item in Containers)
             {
-                // Subcontainers whose box is already null are skipped, and their descendants are
-                // not visited.
-                if (cont.BoundingBox != null)
+                Container cont = item as Container;
+                // Subcontainers of another type, or whose box is already null, are skipped, and
+                // their descendants are not visited.
+                if (cont != null && cont.BoundingBox != null)
                 {
                     cont.ClearBoundingBox();
                 }

@@ -190,6 +190,15 @@ namespace QuariNex.Components.Model.Tests
             container.AddObject3D(TestModels.Cube("d", 20, 0, -5, 10));
             bb = container.UpdateBoundingBox();
             Assert.Equal(new[] { 0.0, 0, -5, 30, 10, 10 }, new[] { bb.minX, bb.minY, bb.minZ, bb.maxX, bb.maxY, bb.maxZ });
+            // a plain container among the children does not stop the boxes being cleared
+            Container inner = new Container("i", "i");
+            inner.AddObject3D(TestModels.Cube("e", 0, 0, 0, 1));
+            container.AddContainer(new CPI.Container("plain", "plain"));
+            container.AddContainer(inner);
+            container.UpdateBoundingBox();
+            container.ClearBoundingBox();
+            Assert.Null(inner.BoundingBox);
+            Assert.Null(container.BoundingBox);
 
             Object3D box = TestModels.Cube("b", 0, 0, 0, 1);
             foreach (Vertex v in box.VertexList)
