@@ -725,7 +725,7 @@ namespace QuariNex.Components.Model.Geometry3D
         public void ClearBoundingBoxes()
         {
             ClearBoundingBox();
-            foreach (Triangle t in Geometry.Triangles)
+            foreach (Triangle t in AllTriangles())
             {
                 t.ClearBoundingBox();
             }

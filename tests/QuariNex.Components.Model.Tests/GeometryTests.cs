@@ -378,6 +378,22 @@ namespace QuariNex.Components.Model.Tests
             m.NormalizeGeometry(CPI.Core.BaseUnit, turn, new Point(0, 0, 5));
             bb = m.UpdateBoundingBox();
             Assert.Equal(new[] { -1.0, 0, 5, 0, 1, 6 }, new[] { bb.minX, bb.minY, bb.minZ, bb.maxX, bb.maxY, bb.maxZ }.Select(d => Math.Round(d, 6)));
+
+            // moved by hand, a solid's triangles are found at their new place once the help data is reset
+            Object3D solidCube = CubeSolid("s", 0, 0, 0, 10);
+            Triangle first = solidCube.AllTriangles()[0];
+            Triangle moved = new Triangle(first);
+            foreach (Point p in moved.Points)
+            {
+                p.X += 100;
+            }
+            Assert.False(first.IsIdentical(moved));
+            foreach (Vertex v in solidCube.VertexList)
+            {
+                v.X += 100;
+            }
+            solidCube.ResetGeometricHelpData();
+            Assert.True(first.IsIdentical(moved));
         }
 
         /// <summary>A cube of the given size in the given unit.</summary>
