@@ -2643,7 +2643,7 @@ namespace QuariNex.Components.Model.Geometry3D
                                 {
                                     refPolygon = poly;
                                     refPolygonNormal = refPolygon.CalcNormal();
-                                    prod = direction.DotProduct(refPolygonNormal);
+                                    prod = refPolygonNormal != null ? direction.DotProduct(refPolygonNormal) : 0.0;
                                     if (refPolygonNormal != null && Math.Abs(prod) >= Eps.CosAngle)
                                     {
                                         break;
