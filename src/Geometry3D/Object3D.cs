@@ -1771,7 +1771,7 @@ namespace QuariNex.Components.Model.Geometry3D
         /// If it is null, no translation will be done</param>
         public void NormalizeGeometry(EUnit currentUnit, AMatrix rotationMatrix, Point translationVector)
         {
-            if (currentUnit != QuariNex.Components.Model.CPI.Core.BaseUnit || (rotationMatrix != null && translationVector != null))
+            if (currentUnit != QuariNex.Components.Model.CPI.Core.BaseUnit || rotationMatrix != null || translationVector != null)
             {
                 var vertices = Vertices;
                 foreach (IVertex v in vertices)
@@ -1779,15 +1779,16 @@ namespace QuariNex.Components.Model.Geometry3D
                     Common.ConvertToBaseUnit(v as Vertex, currentUnit);
                 }
 
-                // rotate & move (if rt matrix is set)
-                if (rotationMatrix != null && translationVector != null)
+                // rotate & move (each if it is set)
+                if (rotationMatrix != null || translationVector != null)
                 {
                     foreach (IVertex iv in vertices)
                     {
                         Point v = iv as Point;
                         if (v != null)
                         {
-                            v.CopyFrom((Util.Geometry3D.Common.TransformPoint(v, rotationMatrix) + translationVector));
+                            Point rotated = rotationMatrix != null ? Util.Geometry3D.Common.TransformPoint(v, rotationMatrix) : v;
+                            v.CopyFrom(translationVector != null ? rotated + translationVector : rotated);
                         }
                     }
                 }
