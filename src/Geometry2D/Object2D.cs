@@ -9,7 +9,13 @@ namespace QuariNex.Components.Model.Geometry2D
     {
         public Object2D(string id, string name, EUnit u): base(id, name)
         {
+            Unit = u;
         }
+
+        /// <summary>
+        /// The unit the object was created in.
+        /// </summary>
+        public EUnit Unit { get; private set; }
 
         #region IOBject2D Members
 

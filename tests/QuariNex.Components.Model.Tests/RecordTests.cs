@@ -2,12 +2,14 @@ using System;
 using System.Linq;
 using QuariNex.Components.CPI;
 using QuariNex.Components.Model.Currency;
+using QuariNex.Components.Model.Geometry2D;
 using QuariNex.Components.Model.Logging;
 using QuariNex.Components.Model.MPM;
 using QuariNex.Components.Model.PerformanceFactorSection;
 using QuariNex.Components.Model.QTO;
 using QuariNex.Components.Model.Sim4DSection;
 using QuariNex.Components.Model.WbsSection;
+using QuariNex.Components.Util;
 using Xunit;
 
 namespace QuariNex.Components.Model.Tests
@@ -18,6 +20,7 @@ namespace QuariNex.Components.Model.Tests
         private static CpiObjects PartWithRecords()
         {
             CpiObjects part = TestModels.Part("r", new DateTime(2024, 1, 1), TestModels.Cube("o1", 0, 0, 0, 1));
+            ((Model.CPI.Container)part.ObjectSection.RootContainers.Single().Containers.Single()).AddObject2D(new Object2D("p1", "Plan", EUnit.m));
             Level level = new Level("l1", "Error");
             LevelDef levelDef = new LevelDef();
             levelDef.AddLevel(level);
@@ -77,6 +80,7 @@ namespace QuariNex.Components.Model.Tests
             CpiObjects back = TestModels.RoundTrip(PartWithRecords(), out string written, out string rewritten);
 
             Assert.Equal(written, rewritten);
+            Assert.Equal(EUnit.m, ((Object2D)((Model.CPI.Container)back.ObjectSection.RootContainers.Single().Containers.Single()).Objects2D.Single()).Unit);
             Timeschedule schedule = (Timeschedule)back.ActivitySection.Schedules.Single();
             Assert.Equal("r-7", schedule.Ref);
             Assert.Equal(4, schedule.CountAllActivities());
