@@ -48,9 +48,9 @@ namespace QuariNex.Components.Model.CPI
 					if (value != null)
 						valueString = value.GetType().Name + ":" + value.ToString();
 
-					string unit2 = "";
+					string unitString = "";
 					if (!string.IsNullOrEmpty(unit))
-						unit2 = unit;
+						unitString = unit;
 
 					// The key uses the value's type and ToString, so values of different types that
 					// print alike get instances of their own; an unescaped "|" inside a part can still
@@ -59,14 +59,14 @@ namespace QuariNex.Components.Model.CPI
 					sb.Append(name);
 					sb.Append("|" + dataType);
 					sb.Append("|" + valueString);
-					sb.Append("|" + unit2);
-					string hasKey = sb.ToString();
+					sb.Append("|" + unitString);
+					string cacheKey = sb.ToString();
 
 					CpiPropertyProperties cpiPropInstance = null;
-					if (!_cpiPropertyInstanceMap.TryGetValue(hasKey, out cpiPropInstance))
+					if (!_cpiPropertyInstanceMap.TryGetValue(cacheKey, out cpiPropInstance))
 					{
 						cpiPropInstance = new CpiPropertyProperties(name, dataType, value, unit);
-						_cpiPropertyInstanceMap.Add(hasKey, cpiPropInstance);
+						_cpiPropertyInstanceMap.Add(cacheKey, cpiPropInstance);
 						return cpiPropInstance;
 					}
 					else
@@ -190,13 +190,13 @@ namespace QuariNex.Components.Model.CPI
 				// object.
 				if (value != _properties)
 				{
-					object valueValue = value.Value;
+					object storedValue = value.Value;
 					if (value.DataType == "xs:string")
 					{
-						valueValue = GetValidXmlStringValue(value.Value?.ToString());
+						storedValue = GetValidXmlStringValue(value.Value?.ToString());
 					}
 
-					_properties = GetCpiPropertyInstance(value.Name, value.DataType, valueValue, value.Unit);
+					_properties = GetCpiPropertyInstance(value.Name, value.DataType, storedValue, value.Unit);
 				}
 			}
 		}
