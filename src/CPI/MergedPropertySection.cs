@@ -62,9 +62,7 @@ namespace QuariNex.Components.Model.CPI
                 foreach( var key in firstKeysList.Keys ) {
                     var secSortedDict = new SortedList<string, IProperty>();
 
-                    // The cast assumes the inner store is a Dictionary; another type makes this
-                    // throw.
-                    var secDict = (Dictionary<string, IProperty>) _cpiPropertyDict.SecondKeys(key);
+                    var secDict = _cpiPropertyDict.SecondKeys(key);
 
                     foreach( KeyValuePair<string, IProperty> pair2 in secDict ) {
                         secSortedDict.Add(pair2.Key, pair2.Value);
