@@ -50,8 +50,7 @@ namespace QuariNex.Components.Model.CPI
         public Container(IInitializer initObj) : this(initObj.Id, initObj.Name)
         {
             if(!String.IsNullOrEmpty(initObj.Unit)){
-                EUnit u = (EUnit)Enum.Parse(typeof(EUnit), initObj.Unit);
-                _unit = u;
+                _unit = (EUnit)Enum.Parse(typeof(EUnit), initObj.Unit);
             }
         }
 
@@ -165,9 +164,9 @@ namespace QuariNex.Components.Model.CPI
         {
             get
             {
-                // Cast over the same list yields a lazy sequence, so callers see later adds and
+                // The list itself is returned, so callers see later adds and
                 // removes, and enumerating while the list changes throws.
-                return _genericObjects.Cast<IGenericObject>();
+                return _genericObjects;
             }
         }
 
@@ -193,7 +192,7 @@ namespace QuariNex.Components.Model.CPI
         {
             get
             {
-                return _objects2D.Cast<IObject2D>();
+                return _objects2D;
             }
         }
 
@@ -219,7 +218,7 @@ namespace QuariNex.Components.Model.CPI
         {
             get
             {
-                return _objects3D.Cast<IObject3D>();
+                return _objects3D;
             }
         }
 
@@ -501,7 +500,7 @@ namespace QuariNex.Components.Model.CPI
             SortedDictionary<string, IObject3D> dict = new SortedDictionary<string, IObject3D>();
             foreach (var item in _objects3D)
             {
-                dict.Add(((ICpiObject)item).ID, item);
+                dict.Add(item.ID, item);
             }
             _objects3D = dict.Values.ToList();
         }
