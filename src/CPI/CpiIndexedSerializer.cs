@@ -306,13 +306,13 @@ public class CpiIndexedSerializer : ICpiIndexedSerializer
     cpiSerializer.KeepDataFileOpen = false;
     cpiSerializer.WriteIndexFile = false;
     cpiSerializer.StartDataAccess();
-    string material = string.Empty;
-    EError res = cpiSerializer.DeserializeEntry(refId, FRAG_CPIPROP, out material);
+    string fragment = string.Empty;
+    EError res = cpiSerializer.DeserializeEntry(refId, FRAG_CPIPROP, out fragment);
     cpiSerializer.EndDataAccess();
     // Missing entries or empty fragments yield an empty list, while an unknown file yields null.
-    if (res == EError.None && !string.IsNullOrEmpty(material))
+    if (res == EError.None && !string.IsNullOrEmpty(fragment))
     {
-      XmlTextReader xmlReader = new XmlTextReader(material, XmlNodeType.Element, null);
+      XmlTextReader xmlReader = new XmlTextReader(fragment, XmlNodeType.Element, null);
       // External entities and DTDs are not resolved when parsing the stored fragment.
       xmlReader.XmlResolver = null;
       CpiObjectSection objSection = new CpiObjectSection();
@@ -334,19 +334,19 @@ public class CpiIndexedSerializer : ICpiIndexedSerializer
     cpiSerializer.KeepDataFileOpen = false;
     cpiSerializer.WriteIndexFile = false;
     cpiSerializer.StartDataAccess();
-    string material = string.Empty;
-    EError res = cpiSerializer.DeserializeEntry(refId, FRAG_CPIPROP, out material);
+    string fragment = string.Empty;
+    EError res = cpiSerializer.DeserializeEntry(refId, FRAG_CPIPROP, out fragment);
     cpiSerializer.EndDataAccess();
-    if (res == EError.None && !string.IsNullOrEmpty(material))
+    if (res == EError.None && !string.IsNullOrEmpty(fragment))
     {
       // Finds the property by a raw text search for name="..." and rebuilds a single property
       // element, e.g. name="Len" ... </property> becomes <property name="Len" ...</property>; a
       // name attribute that is not the first attribute of the element would lose the preceding
       // attributes.
-      int startPos = material.IndexOf(string.Format("name=\"{0}\"", name));
+      int startPos = fragment.IndexOf(string.Format("name=\"{0}\"", name));
       if (startPos < 0)
         return null;
-      string str = material.Substring(startPos);
+      string str = fragment.Substring(startPos);
       startPos = str.IndexOf("</property>");
       if (startPos < 0)
         return null;
@@ -373,14 +373,14 @@ public class CpiIndexedSerializer : ICpiIndexedSerializer
     cpiSerializer.KeepDataFileOpen = false;
     cpiSerializer.WriteIndexFile = false;
     cpiSerializer.StartDataAccess();
-    string material = string.Empty;
-    EError res = cpiSerializer.DeserializeEntry(object3D.ID, FRAG_CPIGEO, out material);
+    string fragment = string.Empty;
+    EError res = cpiSerializer.DeserializeEntry(object3D.ID, FRAG_CPIGEO, out fragment);
     cpiSerializer.EndDataAccess();
-    if (res == EError.None && !string.IsNullOrEmpty(material))
+    if (res == EError.None && !string.IsNullOrEmpty(fragment))
     {
       GeometryProperties geoProperties = new GeometryProperties();
       geoProperties.RefID = object3D.ID;
-      geoProperties.GeometryXMLData = material;
+      geoProperties.GeometryXMLData = fragment;
       // The fragment was written in the current base unit in ConvertToCpiXmlFragment; the mesh is
       // built in the object's own unit.
       cpiXmlReader.BuildGeometry(object3D, geoProperties, Core.BaseUnit.ToString());
