@@ -147,12 +147,12 @@ namespace QuariNex.Components.Model.CPI
             // That check stops the merge from appending them a second time.
             foreach(ISet set in item.BsSets)
             {
-                ObjectSet set1=set as ObjectSet;
-                if(set1 != null)
+                ObjectSet objectSet=set as ObjectSet;
+                if(objectSet != null)
                 {
                     List<string> elementIDsToRemove=new List<string>();
                     // convert references to real objects (needed if bs set is vanishing)
-                    foreach(string objID in set1.ElementIDs)
+                    foreach(string objID in objectSet.ElementIDs)
                     {
                         CpiObject o3d;
                         if(CpiProject.CoreModelCpiObject.TryGetValue(objID, out o3d))
@@ -171,13 +171,13 @@ namespace QuariNex.Components.Model.CPI
                     // Cleanup invalid references to objects which can't be resolved
                     foreach(string objId in elementIDsToRemove)
                     {
-                        set1.RemoveElementID(objId);
+                        objectSet.RemoveElementID(objId);
                     }
                 }
             }
-            foreach(IBsItem co2 in item.Children)
+            foreach(IBsItem child in item.Children)
             {
-                AssignObjectsToBs(co2 as BsItem);
+                AssignObjectsToBs(child as BsItem);
             }
         }
 
