@@ -398,8 +398,7 @@ namespace QuariNex.Components.Model.CPI
                 // containers are not created again as new items.
                 if(!_containersAssignedToBS.ContainsKey(child.ID) && ContainsGeometryObjects(child))
                 {
-                    string name2=child.Name;
-                    BsItem bsChildItem=new BsItem(QuariNex.Components.Util.Common.CreateID(), name2);
+                    BsItem bsChildItem=new BsItem(QuariNex.Components.Util.Common.CreateID(), child.Name);
                     CreateBsItemFromContainer(bsChildItem, child, setSection);
                     bsItem.AddChild(bsChildItem);
                 }
@@ -447,8 +446,7 @@ namespace QuariNex.Components.Model.CPI
                     {
                         if(!_containersAssignedToBS.ContainsKey(c.ID) && ContainsGeometryObjects(c))
                         {
-                            string name2=c.Name;
-                            BsItem bsChildItem=new BsItem(QuariNex.Components.Util.Common.CreateID(), name2);
+                            BsItem bsChildItem=new BsItem(QuariNex.Components.Util.Common.CreateID(), c.Name);
                             CreateBsItemFromContainer(bsChildItem, c, setSection);
                             if(CpiProject.BuildingStructureUpdateMode == Project.EBuildingStructureUpdateMode.Integrate)
                             {
