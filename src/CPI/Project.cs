@@ -633,7 +633,7 @@ namespace QuariNex.Components.Model.CPI
 
         ConfigureReader(cpiXmlReader);
 
-        string key = "*.cpixml";
+        string searchPattern = "*.cpixml";
         string[] files;
         List<string> folderPaths = new List<string>();
         folderPaths.Add(modelPath);
@@ -660,7 +660,7 @@ namespace QuariNex.Components.Model.CPI
             // "*.cpixml".
             if (Directory.Exists(folderPath))
             {
-              files = Directory.GetFiles(folderPath, key);
+              files = Directory.GetFiles(folderPath, searchPattern);
               // Dictionary.Add throws if the same folder appears twice. For example, a cpath of ""
               // gives modelPath + "\" and does not collide, but two identical cpaths do.
               folderFiles.Add(folderPath, files);
