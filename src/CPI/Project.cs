@@ -1233,7 +1233,7 @@ namespace QuariNex.Components.Model.CPI
 
     public static bool IsModifiedByOtherUser(CpiObjects modelPart)
     {
-      bool b = false;
+      bool modified = false;
       CpiContext context = modelPart.Context as CpiContext;
 
       string cpixmlfileNameAndPath = context.CpiFileNameAndPath;
@@ -1243,16 +1243,16 @@ namespace QuariNex.Components.Model.CPI
         // the file's current LastWriteTime. A missing file counts as not modified.
         if (context.LastWriteTime == null)
         {
-          b = true;
+          modified = true;
         }
         else
         {
           FileInfo fi = new FileInfo(cpixmlfileNameAndPath);
           if (context.LastWriteTime.Value.CompareTo(fi.LastWriteTime) != 0)
-            b = true;
+            modified = true;
         }
       }
-      return b;
+      return modified;
     }
 
     /// <summary>
