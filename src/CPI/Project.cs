@@ -907,8 +907,7 @@ namespace QuariNex.Components.Model.CPI
 
       // The indexer is used on the lower-cased path. If the read failed or returned null, nothing
       // was registered under that key.
-      CpiObjects co = CoreModelModelPart[cpiXmlFile.ToLower()];
-      return co;
+      return CoreModelModelPart[cpiXmlFile.ToLower()];
     }
 
     /// <summary>
@@ -1803,8 +1802,7 @@ namespace QuariNex.Components.Model.CPI
       {
         if (fileFilter != null)
         {
-          string f = kvp.Key;
-          if (fileFilter.Contains(f))
+          if (fileFilter.Contains(kvp.Key))
           {
             res.Add(kvp);
           }
@@ -2169,8 +2167,7 @@ namespace QuariNex.Components.Model.CPI
 
     public ISet FindSet(string id)
     {
-      ISet rc = _coreModelSet.FindObject(id);
-      return rc;
+      return _coreModelSet.FindObject(id);
     }
 
     public virtual CoreModel<string, Set> CoreModelCpiSet
