@@ -1320,7 +1320,7 @@ namespace QuariNex.Components.Model.CPI
         {
           if (DoInterruptReading())
             break;
-          coreModel.SetUpCoreModels(this as ICpiProject);
+          coreModel.SetUpCoreModels(this);
         }
       }
     }
@@ -3014,7 +3014,7 @@ namespace QuariNex.Components.Model.CPI
       foreach (var kvp in CoreModelModelPart)
       {
         CpiObjects cpiObjects = kvp.Value;
-        IEnumerable<IRootContainer> iRoots = cpiObjects.ObjectSection.RootContainers as IEnumerable<IRootContainer>;
+        IEnumerable<IRootContainer> iRoots = cpiObjects.ObjectSection.RootContainers;
         foreach (IRootContainer iRoot in iRoots)
         {
           // Since RemoveDeletedCpiObjects modifies we need to operate over a copy
@@ -3027,7 +3027,7 @@ namespace QuariNex.Components.Model.CPI
 
       if (MergedModel != null)
       {
-        IEnumerable<IRootContainer> iRoots = MergedModel.ObjectSection.RootContainers as IEnumerable<IRootContainer>;
+        IEnumerable<IRootContainer> iRoots = MergedModel.ObjectSection.RootContainers;
         foreach (IRootContainer iRoot in iRoots)
         {
           // Since RemoveDeletedCpiObjects modifies we need to operate over a copy
