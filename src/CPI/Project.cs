@@ -1567,7 +1567,7 @@ namespace QuariNex.Components.Model.CPI
           realFileNamesMap.Add(realFileName, kvp.Value);
 
           // check for existing file to move
-          string existingFileTmpName = realFileName + "$$$";
+          string existingFileTmpName = realFileName + Core.TMPFILE_Postfix;
           {
             if (File.Exists(existingFileTmpName))
             {
@@ -1612,7 +1612,7 @@ namespace QuariNex.Components.Model.CPI
         foreach (var kvp in realFileNamesMap)
         {
           string realFileName = kvp.Key;
-          string existingFileTmpName = realFileName + "$$$";
+          string existingFileTmpName = realFileName + Core.TMPFILE_Postfix;
           if (File.Exists(realFileName))
           {
             File.Delete(realFileName);
@@ -1631,7 +1631,7 @@ namespace QuariNex.Components.Model.CPI
       foreach (var kvp in realFileNamesMap)
       {
         string realFileName = kvp.Key;
-        string existingFileTmpName = realFileName + "$$$";
+        string existingFileTmpName = realFileName + Core.TMPFILE_Postfix;
         if (File.Exists(existingFileTmpName))
         {
           File.Delete(existingFileTmpName);
