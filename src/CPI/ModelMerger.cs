@@ -28,7 +28,7 @@ namespace QuariNex.Components.Model.CPI
         public MergedModel MergeModelParts()
         {
             MergedModel merged = _project.MergedModel as MergedModel;
-            MergeModelParts(_project.GetModelPartsSortedByCreatedDate().Select(kvp => (ICpiObjects)kvp.Value), ref merged);
+            MergeModelParts(_project.GetModelPartsSortedByCreatedDate().Select(kvp => kvp.Value), ref merged);
             return merged;
         }
 
