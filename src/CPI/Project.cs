@@ -671,8 +671,7 @@ namespace QuariNex.Components.Model.CPI
             ReadingCpiFilesProcessArgs processArgs = null;
             InitProgressNotification(totalFiles, ref processArgs);
             {
-              Dictionary<ICpiContext, KeyValuePair<string, string>> contextFileMap = null;
-              contextFileMap = new Dictionary<ICpiContext, KeyValuePair<string, string>>();
+              Dictionary<ICpiContext, KeyValuePair<string, string>> contextFileMap = new Dictionary<ICpiContext, KeyValuePair<string, string>>();
               {
                 List<KeyValuePair<string, string>> unsortedFiles = new List<KeyValuePair<string, string>>();
                 foreach (KeyValuePair<string, string[]> folderFileList in folderFiles)
