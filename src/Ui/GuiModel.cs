@@ -68,10 +68,6 @@ namespace QuariNex.Components.Model.Ui
         #region private / internal
 
         private readonly string _idNamespace;
-        GuiModel<TKey, TValue, TUIElement>.GuiModelHandler Invoker_PreviewGuiModelChanged
-        { get { return (PreviewGuiModelChanged); } }
-        GuiModel<TKey, TValue, TUIElement>.GuiModelHandler Invoker_GuiModelChanged
-        { get { return (GuiModelChanged); } }
         int _modificationRunning = 0;
         GuiModelChanges<TKey, TUIElement> _entryChanges = null;
         private Model.CPI.CoreModel<TKey, TValue> _coremodel;
@@ -138,8 +134,8 @@ namespace QuariNex.Components.Model.Ui
                 // when a batch ends in EndModifications.
                 if (_addChanges && _modificationRunning == 0 && _entryChanges != null)
                 {
-                    if (Invoker_GuiModelChanged != null)
-                        Invoker_GuiModelChanged(this, _entryChanges);
+                    if (GuiModelChanged != null)
+                        GuiModelChanged(this, _entryChanges);
                     _entryChanges = null;
                 }
             }
@@ -325,11 +321,11 @@ namespace QuariNex.Components.Model.Ui
             {
                 if (NotificationsEnabled)
                 {                    
-                    if (Invoker_PreviewGuiModelChanged != null)
-                        Invoker_PreviewGuiModelChanged(this, _entryChanges);
+                    if (PreviewGuiModelChanged != null)
+                        PreviewGuiModelChanged(this, _entryChanges);
 
-                    if (Invoker_GuiModelChanged != null)
-                        Invoker_GuiModelChanged(this, _entryChanges);
+                    if (GuiModelChanged != null)
+                        GuiModelChanged(this, _entryChanges);
                 }
 
                 _entryChanges = null;
