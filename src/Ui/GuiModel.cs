@@ -90,7 +90,7 @@ namespace QuariNex.Components.Model.Ui
 
             if (NotificationsEnabled)
             {
-                bool _addChanges = false;
+                bool addChanges = false;
 
                 // Outside a batch each property change gets its own change set and is sent at
                 // once; inside a batch it is added to the shared set and sent by EndModifications.
@@ -113,26 +113,26 @@ namespace QuariNex.Components.Model.Ui
                                 if (_entryChanges.SelectionItems.Contains(uiItem) == false)
                                     _entryChanges.SelectionItems.Add(uiItem);
                             }
-                            _addChanges = true;
+                            addChanges = true;
                             break;
 
                         case PROPERTY_Visible:
                             _entryChanges.VisibilityChanged = true;
                             _entryChanges.VisibilityItems.Add(sender as TUIElement);
-                            _addChanges = true;
+                            addChanges = true;
                             break;
 
                         default:
                             _entryChanges.PropertiesChanged.Add(
                                 new KeyValuePair<string, TUIElement>(args.PropertyName, sender as TUIElement));
-                            _addChanges = true;
+                            addChanges = true;
                             break;
                     }
                 }
 
                 // Single changes fire only GuiModelChanged; PreviewGuiModelChanged is raised only
                 // when a batch ends in EndModifications.
-                if (_addChanges && _modificationRunning == 0 && _entryChanges != null)
+                if (addChanges && _modificationRunning == 0 && _entryChanges != null)
                 {
                     if (GuiModelChanged != null)
                         GuiModelChanged(this, _entryChanges);
