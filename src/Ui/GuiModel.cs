@@ -415,8 +415,7 @@ namespace QuariNex.Components.Model.Ui
         {
             get
             {
-                IEnumerable<TUIElement> items = GuiObjectList.Where(g => g.Marked);
-                return items;
+                return GuiObjectList.Where(g => g.Marked);
             }
         }
 
@@ -424,8 +423,7 @@ namespace QuariNex.Components.Model.Ui
         {
             get
             {
-                IEnumerable<TUIElement> items = GuiObjectList.Where(g => g.Selected);
-                return items;
+                return GuiObjectList.Where(g => g.Selected);
             }
         }
 
@@ -537,8 +535,7 @@ namespace QuariNex.Components.Model.Ui
             get
             {
                 // Deleted elements count as neither hidden nor visible.
-                IEnumerable<TUIElement> items = GuiObjectList.Where(g => !g.Visible && !g.Deleted);
-                return items;
+                return GuiObjectList.Where(g => !g.Visible && !g.Deleted);
             }
         }
 
@@ -546,8 +543,7 @@ namespace QuariNex.Components.Model.Ui
         {
             get
             {
-                IEnumerable<TUIElement> items = GuiObjectList.Where(g => g.Visible && !g.Deleted);
-                return items;
+                return GuiObjectList.Where(g => g.Visible && !g.Deleted);
             }
         }
 

@@ -326,9 +326,7 @@ namespace QuariNex.Components.Model.Ui
             {
                 // Deferred query evaluated on each enumeration, so it always reflects the current
                 // marks.
-                var markebItem = from g in _mapBsItem.Values where g.Marked == true select g;
-
-                return markebItem;
+                return from g in _mapBsItem.Values where g.Marked == true select g;
             }
         }
 
@@ -339,9 +337,7 @@ namespace QuariNex.Components.Model.Ui
         {
             get
             {
-                var selectedItem = from g in _mapBsItem.Values where g.Selected == true select g;
-
-                return selectedItem;
+                return from g in _mapBsItem.Values where g.Selected == true select g;
             }
         }
 
