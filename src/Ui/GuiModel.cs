@@ -650,7 +650,7 @@ namespace QuariNex.Components.Model.Ui
                 QuariNex.Components.CPI.IObject3D cpiRef = 
                     (QuariNex.Components.CPI.IObject3D)uiItem.Element;
                 foreach (QuariNex.Components.CPI.IObject3D cpiItem 
-                    in ((QuariNex.Components.CPI.IObjectBase)cpiRef).Parent.Objects3D)
+                    in cpiRef.Parent.Objects3D)
                 {
                     TValue val = (TValue)cpiItem;
                     QuariNex.Components.CPI.IObject3D cpiOperand = val as QuariNex.Components.CPI.IObject3D;
