@@ -370,7 +370,7 @@ namespace QuariNex.Components.Model.Ui
         {
 
             IEnumerable<GuiElementObject> markedGuiElementObjects = GuiModelGeometryObject.MarkedGuiElements;
-            IEnumerable<UiBsItem> markediUiBsItemes = MarkedGuiElements;
+            IEnumerable<UiBsItem> markedUiBsItems = MarkedGuiElements;
 
             List<CpiObject> cpiObjList = new List<CpiObject>();
 
@@ -386,7 +386,7 @@ namespace QuariNex.Components.Model.Ui
             // Directly marked objects and composite containers are each added once.
             AddGeometryObjectsToList(markedGuiElementObjects, cpiObjList);
 
-            foreach (UiBsItem item in markediUiBsItemes)
+            foreach (UiBsItem item in markedUiBsItems)
             {
                 AddCompositeToList(item, cpiObjList);
             }
