@@ -92,8 +92,7 @@ namespace QuariNex.Components.Model.Ui
         {
             get
             {
-                CpiObjects _cpiObjects = _value as CpiObjects;
-                return _cpiObjects.Context.ProjectID;
+                return _value.Context.ProjectID;
             }
         }
     }
