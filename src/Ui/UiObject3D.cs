@@ -121,8 +121,8 @@ namespace QuariNex.Components.Model.Ui
 			{
         // Non-Property implementations are stored as null, which makes the indexer throw for that
         // column.
-        QuariNex.Components.Model.CPI.Property dockingProperty = prop as QuariNex.Components.Model.CPI.Property;
-				this._properties.Add(propertyNameToGridColumn[prop.Name], dockingProperty);
+        QuariNex.Components.Model.CPI.Property property = prop as QuariNex.Components.Model.CPI.Property;
+				this._properties.Add(propertyNameToGridColumn[prop.Name], property);
 			}
 		}
 
