@@ -12,7 +12,7 @@ namespace QuariNex.Components.Model.Visualisation
     public class ClpPlane : IClpPlane
     {
         private double _d;
-        private Vertex _point;
+        private Vertex _normal;
         private bool _off;
 
         public ClpPlane()
@@ -25,7 +25,7 @@ namespace QuariNex.Components.Model.Visualisation
         /// <param name="off">Is a flag that is set to show if the plane is active or not.</param>
         public ClpPlane(Vertex point, double d, bool off)
         {
-            _point = point;
+            _normal = point;
             _d = d;
             _off = off;
         }
@@ -40,9 +40,9 @@ namespace QuariNex.Components.Model.Visualisation
 
         public IVector3D N
         {
-            get { return _point; }
+            get { return _normal; }
             // A value that is not a Vertex is stored as null, so N then reads back as null.
-            set { _point = value as Vertex; }
+            set { _normal = value as Vertex; }
         }
 
         public bool Off
