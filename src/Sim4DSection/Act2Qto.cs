@@ -26,7 +26,7 @@ namespace QuariNex.Components.Model.Sim4DSection
 
 		public IEnumerable<QuariNex.Components.CPI.ISetRef> SetRefs
 		{
-			get { return _setRefs.Cast<QuariNex.Components.CPI.ISetRef>(); }
+			get { return _setRefs; }
 		}
 
 		List<QuariNex.Components.CPI.ISetRef> _setRefs = new List<QuariNex.Components.CPI.ISetRef>();

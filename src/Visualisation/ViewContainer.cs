@@ -68,7 +68,7 @@ namespace QuariNex.Components.Model.Visualisation
         {
             get
             {
-                return _views.Cast<IView>();
+                return _views;
             }
         }
 

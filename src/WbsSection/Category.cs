@@ -40,7 +40,7 @@ namespace QuariNex.Components.Model.WbsSection {
         /// Gets the categories as an enumerator.
         /// </summary>
         public IEnumerable<ICategory> Categories {
-            get { return _categories.Cast<ICategory>(); }
+            get { return _categories; }
         }
 
 
@@ -77,7 +77,7 @@ namespace QuariNex.Components.Model.WbsSection {
         /// Gets the positions as an enumerator.
         /// </summary>
         public IEnumerable<IPosition> Positions {
-            get { return _positions.Cast<IPosition>(); }
+            get { return _positions; }
         }
 
         /// <summary>

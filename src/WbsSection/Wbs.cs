@@ -14,7 +14,7 @@ namespace QuariNex.Components.Model.WbsSection
 
         public IEnumerable<ICategory> Categories
         {
-            get { return _categories.Cast<ICategory>(); }
+            get { return _categories; }
         }
 
         public Wbs(IInitializer initObj)
