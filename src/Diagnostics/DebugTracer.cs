@@ -84,7 +84,7 @@ namespace QuariNex.Components.Model.Diagnostics
         {
             string headerPoly;
 
-            int hsSize = (int)hashsetPolygon.Count;
+            int hsSize = hashsetPolygon.Count;
 
             headerPoly = header + " number of polygons = " + hsSize.ToString();
             PrintString(headerPoly); 
@@ -212,7 +212,7 @@ namespace QuariNex.Components.Model.Diagnostics
                             }
                         }
                         long j = 0;
-                        HashSet<object> triangleHashSet = kvp.Value as HashSet<object>;
+                        HashSet<object> triangleHashSet = kvp.Value;
                         // A vertex entry without a set is skipped with continue, so the triangle
                         // check below never runs for that entry.
                         if (triangleHashSet == null)
@@ -231,7 +231,7 @@ namespace QuariNex.Components.Model.Diagnostics
                     {
                         state = "dTriangle[" + i.ToString() + "]";
                         PrintTriangle(state, dTriangle);
-                        HashSet<object> vertexHashSet = kvp.Value as HashSet<object>;
+                        HashSet<object> vertexHashSet = kvp.Value;
                         if (vertexHashSet != null)
                         {
                             var VtxHSC = vertexHashSet.Count;
