@@ -187,17 +187,17 @@ namespace QuariNex.Components.Model.Diagnostics
         public static long PrintConflictGraph(Dictionary<object, HashSet<object>> conflictGraph)
         {
            KeyValuePair<object, HashSet<object>> kvp;
-           List<KeyValuePair<object, HashSet<object>>> _filtered_kvps = new List<KeyValuePair<object, HashSet<object>>>();
-           _filtered_kvps = conflictGraph.ToList( );
+           List<KeyValuePair<object, HashSet<object>>> filtered_kvps = new List<KeyValuePair<object, HashSet<object>>>();
+           filtered_kvps = conflictGraph.ToList( );
 
             try
             {
-                int Cnt = _filtered_kvps.Count();
+                int Cnt = filtered_kvps.Count();
                 string state = "ConflictGraph-Dictionary: number of entries=" + Cnt.ToString();
                 PrintString(state);
                 for (int i = 0; i < Cnt; i++)
                 {
-                    kvp = _filtered_kvps[i];
+                    kvp = filtered_kvps[i];
                     Vertex vtxKey = kvp.Key as Vertex;
                     if (vtxKey != null)
                     {
@@ -244,10 +244,10 @@ namespace QuariNex.Components.Model.Diagnostics
                                 {
                                     // A set member that is not a Vertex gives null and throws on
                                     // the coordinate access, which is caught by the outer handler.
-                                    var rVV = vertex as Vertex;
+                                    var relatedVertex = vertex as Vertex;
                                     if (sw != null)
                                     {
-                                        sw.WriteLine("  Vtx[{0}]: {1, 14:f8} {2, 14:f8} {3, 14:f8} ", k, rVV.X, rVV.Y, rVV.Z);
+                                        sw.WriteLine("  Vtx[{0}]: {1, 14:f8} {2, 14:f8} {3, 14:f8} ", k, relatedVertex.X, relatedVertex.Y, relatedVertex.Z);
                                     }
                                     k++;
                                 }
