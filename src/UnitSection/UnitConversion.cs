@@ -489,7 +489,7 @@ namespace QuariNex.Components.Model.UnitSection
 				}
 
 				double tmpFactor = factor;
-				double tmpNominator = numerator;
+				double tmpNumerator = numerator;
 				double tmpDenominator = denominator;
 				success = LoopUpOverAllUnitsWithBaseUnit(unitSection, tmpUnit, destUnitLower, ref factor, ref numerator, ref denominator);
 				if (success)
@@ -498,7 +498,7 @@ namespace QuariNex.Components.Model.UnitSection
 					return EUnitConversionResult.Ok;
 				}
 				factor = tmpFactor;
-				numerator = tmpNominator;
+				numerator = tmpNumerator;
 				denominator = tmpDenominator;
 				source = unitSection.GetUnit(tmpUnit);
 			}
@@ -625,7 +625,7 @@ namespace QuariNex.Components.Model.UnitSection
 			bool result;
 			List<string> listOfNames = new List<string>();
 			double tmpFactor = factor;
-			double tmpNominator = numerator;
+			double tmpNumerator = numerator;
 			double tmpDenominator = denominator;
 			string baseUnitLower = baseUnit.ToLower();
       string destUnitLower = destUnit.ToLower();
@@ -675,7 +675,7 @@ namespace QuariNex.Components.Model.UnitSection
 
 				// Backtracks to the values saved on entry before trying the next sibling.
 				factor = tmpFactor;
-				numerator = tmpNominator;
+				numerator = tmpNumerator;
 				denominator = tmpDenominator;
 			}
 
