@@ -6,7 +6,7 @@ namespace QuariNex.Components.Model.PerformanceFactorSection
 {
     public class PerformanceFactor : Model.CPI.CpiObject, IPerformanceFactor
     {
-          private string _destription;
+          private string _description;
           private string _unit;
           private IEffort _effort;
           private ICrewSize _crewSize;
@@ -16,8 +16,8 @@ namespace QuariNex.Components.Model.PerformanceFactorSection
 
           public string Description
           {
-              get { return _destription; }
-              set { _destription = value; }
+              get { return _description; }
+              set { _description = value; }
           }
 
           public string Unit
