@@ -56,9 +56,9 @@ namespace QuariNex.Components.Model.PerformanceFactorSection
 					((ICpiObject) perfFactorGroup).IsValid(context);
 				}
 
-				foreach (IPerformanceFactor f3 in PerfFactors)
+				foreach (IPerformanceFactor perfFactor in PerfFactors)
 				{
-					((ICpiObject) f3).IsValid(context);
+					((ICpiObject) perfFactor).IsValid(context);
 				}
 			}
 			return result;
