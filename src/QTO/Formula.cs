@@ -172,9 +172,9 @@ namespace QuariNex.Components.Model.QTO
 			{
 				if (_resultList != null)
 				{
-					foreach(var resultList in _resultList.Values)
+					foreach(var formulaResult in _resultList.Values)
 					{
-						result &= resultList.IsValid(context);
+						result &= formulaResult.IsValid(context);
 					}
 				}
 			}
