@@ -36,8 +36,7 @@ namespace QuariNex.Components.Model.Sim4DSection
         {
             // RefID is validated against a length of 128, with the flag passed as false where
             // Activity passes true for WBS.
-            bool retVal = CpiValidator.ValidateProperty(this, "RefID", this.RefID, 128, false, context);
-            return retVal;
+            return CpiValidator.ValidateProperty(this, "RefID", this.RefID, 128, false, context);
         }
 
         #endregion
