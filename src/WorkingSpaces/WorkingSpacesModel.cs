@@ -336,11 +336,11 @@ namespace QuariNex.Components.Model.WorkingSpaces
             var visibleElements = CpiProject.GuiModelCpiObject.VisibleGuiElements;
             foreach (var guiObj in visibleElements)
             {
-                List<Object3D> _wsObjects;
+                List<Object3D> wsObjects;
                 // Parents with no working spaces are not in the map and are skipped.
-                if (_parentWorkingSpaceRelationship.TryGetValue(guiObj.Element.ID, out _wsObjects))
+                if (_parentWorkingSpaceRelationship.TryGetValue(guiObj.Element.ID, out wsObjects))
                 {
-                    foreach (var wsObj in _wsObjects)
+                    foreach (var wsObj in wsObjects)
                     {
                         var guiWsObj = CpiProject.GuiModelCpiObject.FindGuiElement(wsObj.ID);
                         if (guiWsObj != null)
@@ -364,10 +364,10 @@ namespace QuariNex.Components.Model.WorkingSpaces
             var selectedElements = CpiProject.GuiModelCpiObject.SelectedGuiElements;
             foreach (var obj in selectedElements)
             {
-                List<Object3D> _wsObjects;
-                if (_parentWorkingSpaceRelationship.TryGetValue(obj.Element.ID, out _wsObjects))
+                List<Object3D> wsObjects;
+                if (_parentWorkingSpaceRelationship.TryGetValue(obj.Element.ID, out wsObjects))
                 {
-                    foreach (var wsObj in _wsObjects)
+                    foreach (var wsObj in wsObjects)
                     {
                         var guiWsObj = CpiProject.GuiModelCpiObject.FindGuiElement(wsObj.ID);
                         if (guiWsObj != null)
