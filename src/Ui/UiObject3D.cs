@@ -31,7 +31,7 @@ namespace QuariNex.Components.Model.Ui
 				Object3D object3D = this.Element;
 				if (object3D != null)
 				{
-					if ( object3D.Material != null ) return ((ICpiObject)object3D.Material).Name;
+					if ( object3D.Material != null ) return object3D.Material.Name;
 					else return string.Empty;
 				}
 				return string.Empty;
