@@ -94,7 +94,7 @@ namespace QuariNex.Components.Model.MPM
             {
                 foreach (IActivity atv in Activities)
                 {
-                    b &= ((ICpiObject)atv).IsValid(context);
+                    b &= atv.IsValid(context);
                 }
             }
 
