@@ -343,7 +343,7 @@ namespace QuariNex.Components.Model.Geometry3D
 					QuariNex.Components.Util.Geometry2D.Point pOneOfPoly = dic3DTo2D[polygon.GetPoint(j)];
 					QuariNex.Components.Model.Geometry2D.Vertex vA = pOneOfPoly as QuariNex.Components.Model.Geometry2D.Vertex;
 					QuariNex.Components.Util.Geometry2D.Point pNextToPoly = dic3DTo2D[polygon.GetPoint(j + 1)];
-					QuariNex.Components.Model.Geometry2D.Vertex vB = vB = pNextToPoly as QuariNex.Components.Model.Geometry2D.Vertex;
+					QuariNex.Components.Model.Geometry2D.Vertex vB = pNextToPoly as QuariNex.Components.Model.Geometry2D.Vertex;
 					Edge edge = new Edge((++pCnt).ToString(), vA, vB);
 					input.edges.Add(edge);
 				}
