@@ -104,9 +104,9 @@ namespace QuariNex.Components.Model.Geometry3D
 				List<Polygon> pPolygons = new List<Polygon> { this };
 				// On a generator error the result is empty and the existing tessellation is
 				// cleared anyway; the error text goes to errorList when one is given.
-				List<Triangle> listetns = TessellatePolygonWithHoles(pPolygons, errorList);				
+				List<Triangle> triangles = TessellatePolygonWithHoles(pPolygons, errorList);				
 				_tessellation.Clear();
-				_tessellation.AddRange(listetns);
+				_tessellation.AddRange(triangles);
 			}
 		}
 
@@ -556,9 +556,9 @@ namespace QuariNex.Components.Model.Geometry3D
 					}
 				}
 			}
-			foreach (List<Line> log in tempList.Values)
+			foreach (List<Line> lines in tempList.Values)
 			{
-				foreach (Line l in log)
+				foreach (Line l in lines)
 				{
 					result.Add(l);
 				}
@@ -578,13 +578,13 @@ namespace QuariNex.Components.Model.Geometry3D
 		public List<IVertex> VerticesToList {
 			get {
 				// copy all the vertices from polygon to list
-				List<IVertex> List = new List<IVertex>();
+				List<IVertex> vertices = new List<IVertex>();
 				foreach (QuariNex.Components.Util.Geometry3D.Point p in this.Points)
 				{
 					Vertex v = p as Vertex;
-					List.Add(v);
+					vertices.Add(v);
 				}
-				return List;
+				return vertices;
 			}
 		}
 
@@ -811,8 +811,8 @@ namespace QuariNex.Components.Model.Geometry3D
 						//shift to point (0,0,0)
 						QuariNex.Components.Util.Geometry3D.Point shiftedPoint = Util.Geometry3D.Common.ShiftPoint(p3d, vectorShift);
 						//transform from 3D scene into 2D plane
-						QuariNex.Components.Util.Geometry3D.Point transormedPoint = Util.Geometry3D.Common.TransformPoint(shiftedPoint, rotationMatrix);
-						QuariNex.Components.Model.Geometry2D.Vertex newVertexOn2DPlane = new QuariNex.Components.Model.Geometry2D.Vertex(transormedPoint.X, transormedPoint.Y);
+						QuariNex.Components.Util.Geometry3D.Point transformedPoint = Util.Geometry3D.Common.TransformPoint(shiftedPoint, rotationMatrix);
+						QuariNex.Components.Model.Geometry2D.Vertex newVertexOn2DPlane = new QuariNex.Components.Model.Geometry2D.Vertex(transformedPoint.X, transformedPoint.Y);
 						// The 2D vertex is a new object per point, so the map lookup later depends
 						// on the generator returning these same instances.
 						dic2DTo3D.Add(newVertexOn2DPlane, p3d);
@@ -831,7 +831,7 @@ namespace QuariNex.Components.Model.Geometry3D
             QuariNex.Components.Util.GraphTheory.Graph<Line, bool> graph = Line.CalculateEdgeGraph(boundingLines);
             // Holds the number of boundary edges; a polygon with more points than this plus one
             // stops growing, preventing an endless loop.
-            int numberOfTriangles = boundingLines.Count;
+            int numberOfBoundingLines = boundingLines.Count;
             // triangle contains out-points of count plus 2 
             while (boundingLines.Count != 0)
             {
@@ -841,7 +841,7 @@ namespace QuariNex.Components.Model.Geometry3D
                 Polygon newPolygon = new Polygon(EPolylineType.Polygon);
                 do
                 {
-                    if (numberOfTriangles + 1 < newPolygon.PointsCount)
+                    if (numberOfBoundingLines + 1 < newPolygon.PointsCount)
                     {
                         // more out-points than out-triangle-lines -> EXIT!
                         break;
@@ -916,7 +916,7 @@ namespace QuariNex.Components.Model.Geometry3D
 				// The three-element array is reused for every triangle; its items are copied into
 				// the new Triangle before the next pass.
 				Vertex[] vertices = new Vertex[3];
-				Vertex vertexList = new Vertex();
+				Vertex vertexCopy = new Vertex();
 				foreach (Triangle tr in p.TessellationAsList)
 				{
 					for (int i = 0; i < 3; i++)
@@ -925,9 +925,9 @@ namespace QuariNex.Components.Model.Geometry3D
 						// Unlike the base CopyFrom, a corner not found in vertexMap keeps the
 						// source vertex instead of throwing, so the copy may share that vertex
 						// with p.
-						if (vertexMap.TryGetValue(vertices[i], out vertexList))
+						if (vertexMap.TryGetValue(vertices[i], out vertexCopy))
 						{
-							vertices[i] = vertexList;
+							vertices[i] = vertexCopy;
 						}
 					}
 					Triangle toTriangle = new Triangle(vertices[0],vertices[1],vertices[2]);
