@@ -2478,7 +2478,7 @@ namespace QuariNex.Components.Model.Geometry3D
 
         private void AdjustReferenceDirection(List<IPolygon> polygonList, Point referencePoint, ref Vector3 referenceDirection)
         {
-            List<Vector3> k_nf2 = new List<Vector3>();
+            List<Vector3> edgeDirections = new List<Vector3>();
             foreach (IPolygon ipolygon in polygonList)
             {
                 int c = ipolygon.PointsCount;
@@ -2490,23 +2490,23 @@ namespace QuariNex.Components.Model.Geometry3D
                         Point temp = ipolygon.GetPoint((i - 1 + c) % c);
                         Vector3 temp1 = new Vector3((temp.X - (tempP).X), (temp.Y - (tempP).Y), (temp.Z - (tempP).Z));
                         temp1.Normalize();
-                        k_nf2.Add(temp1);
+                        edgeDirections.Add(temp1);
                         Point temp2 = ipolygon.GetPoint((i + 1) % c);
                         Vector3 temp3 = new Vector3((temp2.X - (tempP).X), (temp2.Y - (tempP).Y), (temp2.Z - (tempP).Z));
                         temp3.Normalize();
-                        k_nf2.Add(temp3);
+                        edgeDirections.Add(temp3);
                         break;
                     }
                 }
             }
             Vector3 mean = new Vector3();
-            foreach (Vector3 vec in k_nf2)
+            foreach (Vector3 vec in edgeDirections)
             {
                 mean += vec;
             }
             // The mean of the edge directions leaving the reference point is negated, so it points
             // away from the surface there. A zero mean keeps the previous direction.
-            mean = mean.Multiply_(-1.0 / k_nf2.Count);
+            mean = mean.Multiply_(-1.0 / edgeDirections.Count);
             mean.Normalize();
             if (!mean.IsNullVector())
             {
