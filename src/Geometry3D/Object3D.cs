@@ -3107,7 +3107,7 @@ namespace QuariNex.Components.Model.Geometry3D
             // ReSharper disable once RedundantDelegateCreation
             foreach (Face f in FaceList)
             {
-                BuildOctreeOfPointFaceRelation1(f, octPointFaces);
+                BuildOctreeOfPointFaceRelationForFace(f, octPointFaces);
             }
             // ReSharper disable once RedundantDelegateCreation
             foreach (Solid s in SolidList)
@@ -3115,13 +3115,13 @@ namespace QuariNex.Components.Model.Geometry3D
                 // ReSharper disable once RedundantDelegateCreation
                 foreach (Face f in s.FaceList)
                 {
-                    BuildOctreeOfPointFaceRelation1(f, octPointFaces);
+                    BuildOctreeOfPointFaceRelationForFace(f, octPointFaces);
                 }
             }
             return 0;
         }
 
-        private int BuildOctreeOfPointFaceRelation1(Face cpiFace, Util.Geometry3D.Octree<RelatedPoint<FaceContainer>> octPointFaces)
+        private int BuildOctreeOfPointFaceRelationForFace(Face cpiFace, Util.Geometry3D.Octree<RelatedPoint<FaceContainer>> octPointFaces)
         {
             // ReSharper disable once RedundantDelegateCreation
             foreach (Triangle t in cpiFace.TriangleList)
@@ -3129,7 +3129,7 @@ namespace QuariNex.Components.Model.Geometry3D
                 for (int instNo = 0; instNo < 3; instNo++)
                 {
                     Point pnt = t.GetPoint(instNo);
-                    BuildOctreeOfPointFaceRelation2(pnt, cpiFace, octPointFaces);
+                    BuildOctreeOfPointFaceRelationForPoint(pnt, cpiFace, octPointFaces);
                 }
             }
             // ReSharper disable once RedundantDelegateCreation
@@ -3141,7 +3141,7 @@ namespace QuariNex.Components.Model.Geometry3D
                     for (int instNo = 0; instNo < 3; instNo++)
                     {
                         Point pnt = t.GetPoint(instNo);
-                        BuildOctreeOfPointFaceRelation2(pnt, cpiFace, octPointFaces);
+                        BuildOctreeOfPointFaceRelationForPoint(pnt, cpiFace, octPointFaces);
                     }
                 }
             }
@@ -3153,12 +3153,12 @@ namespace QuariNex.Components.Model.Geometry3D
             for (int instNo = 0; instNo < 3; instNo++)
             {
                 Point pnt = cpiTriangle.GetPoint(instNo);
-                BuildOctreeOfPointFaceRelation2(pnt, cpiFace, octPointFaces);
+                BuildOctreeOfPointFaceRelationForPoint(pnt, cpiFace, octPointFaces);
             }
             return 0;
         }
 
-        private int BuildOctreeOfPointFaceRelation2(Point pnt, Face cpiFace, Util.Geometry3D.Octree<RelatedPoint<FaceContainer>> octPointFaces)
+        private int BuildOctreeOfPointFaceRelationForPoint(Point pnt, Face cpiFace, Util.Geometry3D.Octree<RelatedPoint<FaceContainer>> octPointFaces)
         {
             RelatedPoint<FaceContainer> result = null;
             result = octPointFaces.Find(pnt);
