@@ -1513,8 +1513,7 @@ namespace QuariNex.Components.Model.Geometry3D
             // search for all negatives belonging to this positive object
             IEnumerable<Object3D> negatives = GetOpenings();
             // do geometry cut
-            long err = MergeWithOpenings(negatives);
-            return err;
+            return MergeWithOpenings(negatives);
         }
 
         /// <summary>
@@ -1812,11 +1811,9 @@ namespace QuariNex.Components.Model.Geometry3D
 
         public int GetNumberOfCurvedFaces()
         {
-            int result = 0;
             double angle = Eps.Angle;
             List<Polygon> surfaceList = GetAllSurfaces(angle);
-            result = surfaceList.Count;
-            return result;
+            return surfaceList.Count;
         }
 
         /// <summary>
@@ -2762,8 +2759,7 @@ namespace QuariNex.Components.Model.Geometry3D
                         }
                         if (flipNormals)
                         {
-                            IPolygon tempPoly = tri;
-                            FlipNormal(tempPoly);
+                            FlipNormal(tri);
                         }
                     }
                 }
