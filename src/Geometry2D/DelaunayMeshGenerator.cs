@@ -250,8 +250,7 @@ namespace QuariNex.Components.Model.Geometry2D
       }
 
       // create new tiangle
-      Triangle t = new Triangle(basisedge.vertexA, basisedge.vertexB, vertex);
-      return t;
+      return new Triangle(basisedge.vertexA, basisedge.vertexB, vertex);
     }
 
     private void Init(DelaunayInput input)

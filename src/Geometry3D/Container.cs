@@ -60,8 +60,7 @@ namespace QuariNex.Components.Model.Geometry3D
         {
             if (!String.IsNullOrEmpty(initObj.Unit))
             {
-                EUnit u = (QuariNex.Components.Util.EUnit)Enum.Parse(typeof(QuariNex.Components.Util.EUnit), initObj.Unit);
-                _unit = u;
+                _unit = (QuariNex.Components.Util.EUnit)Enum.Parse(typeof(QuariNex.Components.Util.EUnit), initObj.Unit);
             }
         }
 

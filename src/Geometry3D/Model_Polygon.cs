@@ -467,8 +467,7 @@ namespace QuariNex.Components.Model.Geometry3D
 			dictionaryPoint.TryGetValue(p0At2DSpace, out p0At3DSpace);
 			dictionaryPoint.TryGetValue(p1At2DSpace, out p1At3DSpace);
 			dictionaryPoint.TryGetValue(p2At2DSpace, out p2At3DSpace);
-			Triangle trianglePolygon = new Triangle(p0At3DSpace as Vertex, p1At3DSpace as Vertex, p2At3DSpace as Vertex);
-			return trianglePolygon;
+			return new Triangle(p0At3DSpace as Vertex, p1At3DSpace as Vertex, p2At3DSpace as Vertex);
 		}
 
 		/// <summary>

@@ -158,9 +158,8 @@ namespace QuariNex.Components.Model.Geometry3D
       int MyCounter = 0;
       foreach(Vertex v in tri.Points)
       {
-        Vertex MyVertex = v;
         // Vertices are deep-copied, so editing the copy leaves the source triangle untouched.
-        Vertex NewVertex = new Vertex(MyVertex.X, MyVertex.Y, MyVertex.Z);
+        Vertex NewVertex = new Vertex(v.X, v.Y, v.Z);
         base.SetPoint(MyCounter, NewVertex);
         MyCounter++;
       }
