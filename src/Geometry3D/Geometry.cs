@@ -121,7 +121,7 @@ namespace QuariNex.Components.Model.Geometry3D
 				_solids.Clear();
 			}
 
-			((OctreeChild)_vertices).Clear();
+			_vertices.Clear();
 		}
 
 		// can be called by derived classes before all data has been collected completely

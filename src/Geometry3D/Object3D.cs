@@ -2225,7 +2225,7 @@ namespace QuariNex.Components.Model.Geometry3D
                 // The share of parallel polygons is scaled by the share of all triangles that come
                 // from polygon tessellations. For example, 4 of 8 polygons parallel with 30 of 60
                 // triangles tessellated gives 0.5 * 0.5 = 0.25.
-                value = ((double)totalParallelObjectAndObbPolygons / (double)totalObjectPolygons) * weight;
+                value = ((double)totalParallelObjectAndObbPolygons / totalObjectPolygons) * weight;
             }
             return value;
         }
