@@ -5,7 +5,7 @@ namespace QuariNex.Components.CPI
     /// </summary>
     public interface ITriangle
     {
-        /// <summary>index].</summary>
+        /// <summary>Corner 0..2.</summary>
         IVertex this[int index] { get; set; }
     }
 }

@@ -11,7 +11,7 @@ namespace QuariNex.Components.CPI
         double Y { get; set; }
         /// <summary>Z.</summary>
         double Z { get; set; }
-        /// <summary>index].</summary>
+        /// <summary>Coordinate 0..2 (X, Y, Z).</summary>
         double this[int index] { get; set; }
     }
 }
