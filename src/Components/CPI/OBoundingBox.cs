@@ -159,33 +159,33 @@ namespace QuariNex.Components.CPI
             return p;
         }
 
-        /// <summary>Rotates the box about the global X axis through (0, 0, 0) by a degrees.</summary>
-        public void RotateX(double a)
+        /// <summary>Rotates the box about the global X axis through (0, 0, 0) by angle (degrees).</summary>
+        public void RotateX(double angle)
         {
-            _origin.RotateX(a);
+            _origin.RotateX(angle);
             foreach (Vector3 v in _axes)
             {
-                v.RotateX(a);
+                v.RotateX(angle);
             }
         }
 
-        /// <summary>Rotates the box about the global Y axis through (0, 0, 0) by a degrees.</summary>
-        public void RotateY(double a)
+        /// <summary>Rotates the box about the global Y axis through (0, 0, 0) by angle (degrees).</summary>
+        public void RotateY(double angle)
         {
-            _origin.RotateY(a);
+            _origin.RotateY(angle);
             foreach (Vector3 v in _axes)
             {
-                v.RotateY(a);
+                v.RotateY(angle);
             }
         }
 
-        /// <summary>Rotates the box about the global Z axis through (0, 0, 0) by a degrees.</summary>
-        public void RotateZ(double a)
+        /// <summary>Rotates the box about the global Z axis through (0, 0, 0) by angle (degrees).</summary>
+        public void RotateZ(double angle)
         {
-            _origin.RotateZ(a);
+            _origin.RotateZ(angle);
             foreach (Vector3 v in _axes)
             {
-                v.RotateZ(a);
+                v.RotateZ(angle);
             }
         }
     }

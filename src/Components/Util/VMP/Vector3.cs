@@ -149,22 +149,22 @@ namespace QuariNex.Components.Util.VMP
             return this;
         }
 
-        /// <summary>Rotates this vector about the global X axis by a degrees (right-hand rule).</summary>
-        public void RotateX(double a)
+        /// <summary>Rotates this vector about the global X axis by angle (degrees, right-hand rule).</summary>
+        public void RotateX(double angle)
         {
-            Rotate(a, 1, 2);
+            Rotate(angle, 1, 2);
         }
 
-        /// <summary>Rotates this vector about the global Y axis by a degrees (right-hand rule).</summary>
-        public void RotateY(double a)
+        /// <summary>Rotates this vector about the global Y axis by angle (degrees, right-hand rule).</summary>
+        public void RotateY(double angle)
         {
-            Rotate(a, 2, 0);
+            Rotate(angle, 2, 0);
         }
 
-        /// <summary>Rotates this vector about the global Z axis by a degrees (right-hand rule).</summary>
-        public void RotateZ(double a)
+        /// <summary>Rotates this vector about the global Z axis by angle (degrees, right-hand rule).</summary>
+        public void RotateZ(double angle)
         {
-            Rotate(a, 0, 1);
+            Rotate(angle, 0, 1);
         }
 
         /// <summary>Sum of two vectors.</summary>
