@@ -81,18 +81,18 @@ namespace QuariNex.Components.Model.Geometry3D
         /// </summary>
         public static Graph<Line, bool> CalculateEdgeGraph(List<Line> edges)
         {
-            Graph<Line, bool> g_edge = new Graph<Line, bool>();
+            Graph<Line, bool> edgeGraph = new Graph<Line, bool>();
             foreach (Line edge1 in edges)
             {
                 foreach (Line edge2 in edges)
                 {
                     if (edge1.PointB.Equals(edge2.PointA))
                     {
-                        g_edge.CreateEdge(edge1, edge2, true);
+                        edgeGraph.CreateEdge(edge1, edge2, true);
                     }
                 }
             }
-            return g_edge;
+            return edgeGraph;
         }
 
         /// <summary>
@@ -141,9 +141,9 @@ namespace QuariNex.Components.Model.Geometry3D
                     {
                         // Once closed, prunes the other successor edges of the closing line and
                         // the l-to-successor edge, so later traces do not take this branch again.
-                        QSList<Line> connectedLinesOfLastPolygonMemeber = graph.Successors(polygonCandidate[polygonCandidate.Count - 1]);
+                        QSList<Line> connectedLinesOfLastPolygonMember = graph.Successors(polygonCandidate[polygonCandidate.Count - 1]);
 
-                        foreach (var item in connectedLinesOfLastPolygonMemeber)
+                        foreach (var item in connectedLinesOfLastPolygonMember)
                         {
                             if ((!item.Equals(successor)) && (!polygonCandidate[polygonCandidate.Count - 1].Equals(l)))
                             {

@@ -827,9 +827,9 @@ namespace QuariNex.Components.Model.Geometry3D
 
             foreach (Polygon poly in Geometry.Polygons)
             {
-                foreach (ITriangle if_t in poly.Tessellation)
+                foreach (ITriangle iTriangle in poly.Tessellation)
                 {
-                  var t = if_t as Triangle;
+                  var t = iTriangle as Triangle;
 
                     for (int numPoints = 2; numPoints >= 0; numPoints--)
                     {
@@ -2833,8 +2833,8 @@ namespace QuariNex.Components.Model.Geometry3D
             // to count-1 are mirrored. For example, with 5 distinct points, 1 swaps with 4 and 2
             // swaps with 3.
             count = (count > 1) && (polygon.GetPoint(0) == polygon.GetPoint(count - 1)) ? count - 1 : count;
-            int rloopTo = (count - 1) / 2;
-            for (int i = 1; i <= rloopTo; i++)
+            int swapCount = (count - 1) / 2;
+            for (int i = 1; i <= swapCount; i++)
             {
                 SwapVertices(polygon, i, count - i);
             }
@@ -3766,7 +3766,7 @@ namespace QuariNex.Components.Model.Geometry3D
                     secondList.Add(val);
                 }
             }
-            bool isCanCombined = true;
+            bool canCombine = true;
             // Faces join only if they share at least one boundary edge and the adjacent triangle
             // normals agree at every shared edge.
             if (firstList.Count > 0)
@@ -3777,15 +3777,15 @@ namespace QuariNex.Components.Model.Geometry3D
                     Vector3 normalTwo = secondList[i].CalcNormal();
                     if (!normalOne.IsEqual(normalTwo, dEps))
                     {
-                        isCanCombined = false;
+                        canCombine = false;
                     }
                 }
             }
             else
             {
-                isCanCombined = false;
+                canCombine = false;
             }
-            return isCanCombined;
+            return canCombine;
         }
         private static void CombineFace(Face face01, Face face02)
         {
